@@ -152,7 +152,7 @@ namespace Tides.Droid
 
         public void LockOrientation()
         {
-            bool isTablet = Resources.GetBoolean(Resource.Bool.isTablet);
+            bool isTablet = Resources.GetBoolean(Resource.Boolean.isTablet);
             if (!isTablet)
             {
                 RequestedOrientation = ScreenOrientation.Portrait; // Lock orientation to portrait for non-tablets

@@ -13,6 +13,7 @@ using Tides.Droid.Adapters;
 using Tides.Core;
 using Tides.Core.Resources;
 using IBS = Plugin.InAppBilling;
+using User = Tides.Core.User;
 
 namespace Tides.Droid
 {

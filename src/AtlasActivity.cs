@@ -439,7 +439,7 @@ namespace Tides.Droid
 		private void SetTitle()
 		{
 			toolBarTitle = (TextView)FindViewById(Resource.Id.topBarText);
-            this.ActivateBackButton();
+            ActivityUtils.ActivateBackButton(this);
 			toolBarSubTitle = (TextView)FindViewById(Resource.Id.secondLineText);
 
 			if (refPort == null)
@@ -453,13 +453,13 @@ namespace Tides.Droid
 
                 string dayMonth = refPortstreamFlow.ToString();
 				int endPos = dayMonth.Length;
-                bool am12 = Preferences.Time == Preferences.TIME.AM12;
+                bool am12 = Preferences.Time == Preferences.TIME.AMPM;
 				// Assumes the flow text ends with the time: 7 characters in 12-hour mode (with
 				// am/pm) and 6 otherwise.
 				var time = dayMonth.Substring(am12 ? endPos - 7 : endPos - 6, am12 ? 7 : 6);
 
 				//Convert to local time
-				if (Preferences.TimeZone == Preferences.TIMEZONE.Local)
+				if (Preferences.TimeZone == Preferences.TIMEZONE.LOCAL)
 				{
 					// Each part is trimmed and cut to its first two characters, which drops an
 					// am/pm suffix. For example, "03:05pm" gives [3, 5]. Each part must have at

@@ -253,7 +253,7 @@ namespace Tides.Droid
         /// </summary>
         public void LockOrientation()
         {
-            var isTablet = Resources.GetBoolean(Resource.Boolean.IsTablet);
+            var isTablet = Resources.GetBoolean(Resource.Boolean.isTablet);
             if (isTablet == false)
             {
                 RequestedOrientation = ScreenOrientation.Portrait;

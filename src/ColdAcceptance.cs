@@ -78,7 +78,7 @@ namespace Tides.Droid
 				TextView androidText = FindViewById<TextView>(Resource.Id.coldandroid);
 
 				Locale current = Locale.Default;
-				if ((current.ToString() == "fr_FR" || current.ToString() == "de_DE" || current.ToString() == "nl_NL") && (!this.Resources.GetBoolean(Resource.Bool.isTablet)))
+				if ((current.ToString() == "fr_FR" || current.ToString() == "de_DE" || current.ToString() == "nl_NL") && (!this.Resources.GetBoolean(Resource.Boolean.isTablet)))
 				{
 					menulist.TextSize = 10;
 					disclaimer.TextSize = 10;

@@ -5,7 +5,7 @@ using Android.App;
 using Android.OS;
 using Android.Widget;
 using AndroidX.AppCompat.App;
-using Tides.Core.User.UIStructures;
+using static Tides.Core.User.UIStructures;
 
 #endregion
 

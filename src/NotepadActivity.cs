@@ -8,13 +8,12 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using Google.Android.Material.Navigation;
 using Tides.Droid.Adapters;
-using Tides.Core.User.UIStructures;
+using static Tides.Core.User.UIStructures;
 using Android.Views;
 using Tides.Core;
 using Tides.Core.User;
 using Tides.Core.Ports;
 using Tides.Droid.CustomViews;
-using Tides.Droid.Utilities;
 
 namespace Tides.Droid
 {
@@ -262,7 +261,7 @@ namespace Tides.Droid
 
         public void LockOrientation()
         {
-            if (!this.Resources.GetBoolean(Resource.Boolean.IsTablet))
+            if (!this.Resources.GetBoolean(Resource.Boolean.isTablet))
             {
                 this.RequestedOrientation = Android.Content.PM.ScreenOrientation.Portrait;
             }

@@ -6,13 +6,12 @@ using Android.Graphics;
 using Tides.Core.User;
 using Android.Content;
 using Android.Views;
-using Tides.Droid.Utilities;
 using static Tides.Core.User.Preferences;
 using Google.Android.Material.Navigation;
 using Tides.Droid.CustomViews;
 using Microsoft.AppCenter.Crashes;
 using Tides.Core;
-using Tides.Core.User.UIStructures;
+using static Tides.Core.User.UIStructures;
 
 namespace Tides.Droid
 {
@@ -339,7 +338,7 @@ namespace Tides.Droid
         /// </summary>
         public void LockOrientation()
         {
-            if (!this.Resources.GetBoolean(Resource.Boolean.IsTablet))
+            if (!this.Resources.GetBoolean(Resource.Boolean.isTablet))
             {
                 RequestedOrientation = Android.Content.PM.ScreenOrientation.Portrait;
             }

@@ -21,6 +21,7 @@ namespace Tides.Tests
         public static void Use(string folder)
         {
             Environment.SetEnvironmentVariable("HOME", folder);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", null);
         }
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Views;
 using Tides.Core.Helpers;
-using Tides.Core.User.UIStructures;
+using static Tides.Core.User.UIStructures;
 using Android.Content;
 using Android.Widget;
 using Android.Graphics;

@@ -13,7 +13,7 @@ using Tides.Core.Maps;
 using Tides.Core.Ports;
 using Tides.Core.Resources;
 using Tides.Core.User;
-using Tides.Core.User.UIStructures;
+using static Tides.Core.User.UIStructures;
 using Xamarin.Essentials;
 using static Android.Views.View;
 

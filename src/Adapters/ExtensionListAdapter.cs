@@ -3,7 +3,7 @@ using Android.Widget;
 using Android.App;
 using Android.Views;
 using Tides.Core.Helpers;
-using Tides.Core.User.AppLicences;
+using static Tides.Core.User.AppLicences;
 using Android.Webkit;
 
 namespace Tides.Droid.Adapters
