@@ -24,7 +24,11 @@ namespace Tides.Tests
         /// <summary>Runs the commands in order and returns what the last one printed.</summary>
         protected string Run(params string[] commands)
         {
-            return commands.Select(Device.Run).LastOrDefault();
+            // Not Select(...).LastOrDefault(): over an array LINQ would run only the last command.
+            string last = null;
+            foreach (string command in commands)
+                last = Device.Run(command);
+            return last;
         }
 
         /// <summary>A first start that accepts the terms, leaving the Tides tab on top.</summary>
