@@ -21,17 +21,17 @@ namespace Tides.Core
         event TouchPinchMove OnTouchPinchMove;
     }
 
+    /// <summary>
+    /// One finger's position; the atlas reads no pressure or canvas size.
+    /// </summary>
     public class TouchEvent
     {
-        public float x, y, pressure;
-        public SKSize canvasSize;
+        public float x, y;
 
         public TouchEvent(float x, float y, float pressure, SKSize canvasSize)
         {
             this.x = x;
             this.y = y;
-            this.pressure = pressure;
-            this.canvasSize = canvasSize;
         }
     }
 

@@ -21,11 +21,6 @@ namespace Tides.Droid
     [Activity(Label = "Tides", MainLauncher = false, Theme = "@style/Dalnebex")]
     public class CurrentsTabActivity : AppCompatActivity
     {
-        ListView currentsList;
-        List<UIStructures.ListCell> currentsListItems;
-
-        IMenu menu;
-
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -53,10 +48,7 @@ namespace Tides.Droid
 
             var bottomNavigation = FindViewById<NoAnimationBottomNavigationView>(Resource.Id.bottomNavigation);
             bottomNavigation.Init(Resource.Menu.bottom_navigation_menu, Resource.Id.menu_currents, true);
-
-            menu = bottomNavigation.getMenu();
-
-            PopulateTitles(menu);
+            PopulateTitles(bottomNavigation.getMenu());
 
             bottomNavigation.ItemSelected += OnBottomNavigationItemSelected;
         }
@@ -91,15 +83,13 @@ namespace Tides.Droid
         void SetUpList()
         {
             long now = TimeUtils.ConvertDateTimeToTimestamp(DateTime.UtcNow);
-            currentsListItems = new List<UIStructures.ListCell> { new UIStructures.ListCell(AppResources.currentsNow, "", null, true) };
+            List<UIStructures.ListCell> currentsListItems = new List<UIStructures.ListCell> { new UIStructures.ListCell(AppResources.currentsNow, "", null, true) };
             foreach (TidalStreamPoint station in TidalStreams.TidalStreamStations)
             {
                 TideStream flow = TidalStreams.FlowForStream(station, now, false);
                 currentsListItems.Add(new UIStructures.ListCell(station.name, string.Format("{0:0.0} kn {1:000}°", flow.rate, flow.direction)));
             }
-
-            currentsList = FindViewById<ListView>(Resource.Id.currentsList);
-            currentsList.Adapter = new ListCellAdapter(this, currentsListItems);
+            FindViewById<ListView>(Resource.Id.currentsList).Adapter = new ListCellAdapter(this, currentsListItems);
         }
 
         public void LockOrientation()

@@ -14,19 +14,8 @@ namespace Tides.Droid
     public class DraggingListView : ListView
     {
         public bool _reorderingEnabled;
-        bool dragging;
-
-        public DraggingListView(Context context) : base(context)
-        {
-            Initialize();
-        }
 
         public DraggingListView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            Initialize();
-        }
-
-        void Initialize()
         {
             ItemLongClick += (sender, e) =>
             {
@@ -34,7 +23,6 @@ namespace Tides.Droid
                 {
                     return;
                 }
-                dragging = true;
                 // The adapter draws the picked-up row invisible while it moves.
                 ((IDraggableListAdapter)Adapter).mMobileCellPosition = e.Position;
                 ((BaseAdapter)Adapter).NotifyDataSetChanged();
@@ -43,11 +31,12 @@ namespace Tides.Droid
             Touch += (sender, e) =>
             {
                 e.Handled = false;
-                if (!dragging)
+                // A row is picked up while mMobileCellPosition holds it; int.MinValue matches no row.
+                IDraggableListAdapter adapter = Adapter as IDraggableListAdapter;
+                if (adapter == null || adapter.mMobileCellPosition == int.MinValue)
                 {
                     return;
                 }
-                IDraggableListAdapter adapter = (IDraggableListAdapter)Adapter;
                 if (e.Event.Action == MotionEventActions.Move)
                 {
                     // Steps the row towards the one under the finger, swapping with each neighbour on the way.
@@ -63,8 +52,7 @@ namespace Tides.Droid
                 }
                 else if (e.Event.Action == MotionEventActions.Up || e.Event.Action == MotionEventActions.Cancel)
                 {
-                    // int.MinValue matches no row, so every row shows again.
-                    dragging = false;
+                    // Every row shows again.
                     adapter.mMobileCellPosition = int.MinValue;
                     ((BaseAdapter)Adapter).NotifyDataSetChanged();
                     e.Handled = true;

@@ -20,7 +20,6 @@ namespace Tides.Droid
     [Activity(Label = "Tides", MainLauncher = false, Theme = "@style/Dalnebex")]
     public class MapActivity : AppCompatActivity
     {
-        ListView portsList;
         List<Port> ports;
 
         protected override void OnCreate(Bundle savedInstanceState)
@@ -46,7 +45,7 @@ namespace Tides.Droid
         void SetUpList()
         {
             ports = Ports.GetInstance().StandardPorts;
-            portsList = FindViewById<ListView>(Resource.Id.portsList);
+            ListView portsList = FindViewById<ListView>(Resource.Id.portsList);
             portsList.Adapter = new ListCellAdapter(this, ports.Select(port => new UIStructures.ListCell(port.Name, port.Coordinate.ToString())).ToList());
             portsList.ItemClick += OnListItemClick;
         }

@@ -31,8 +31,6 @@ namespace Tides.Droid
         DraggingListView recentsList;
         bool deleteMode;
 
-        IMenu menu;
-
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -86,10 +84,7 @@ namespace Tides.Droid
 
             var bottomNavigation = FindViewById<NoAnimationBottomNavigationView>(Resource.Id.bottomNavigation);
             bottomNavigation.Init(Resource.Menu.bottom_navigation_menu, Resource.Id.menu_tides, true);
-
-            menu = bottomNavigation.getMenu();
-
-            PopulateTitles(menu);
+            PopulateTitles(bottomNavigation.getMenu());
 
             bottomNavigation.ItemSelected += OnBottomNavigationItemSelected;
         }

@@ -19,10 +19,7 @@ namespace Tides.Droid
     [Activity(Label = "Tides", MainLauncher = false, Theme = "@style/Dalnebex")]
     public class ToolsTabActivity : AppCompatActivity
     {
-        ListView toolsList;
         List<UIStructures.ListCell> toolsListItems;
-
-        IMenu menu;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -51,10 +48,7 @@ namespace Tides.Droid
 
             var bottomNavigation = FindViewById<NoAnimationBottomNavigationView>(Resource.Id.bottomNavigation);
             bottomNavigation.Init(Resource.Menu.bottom_navigation_menu, Resource.Id.menu_tools, true);
-
-            menu = bottomNavigation.getMenu();
-
-            PopulateTitles(menu);
+            PopulateTitles(bottomNavigation.getMenu());
 
             bottomNavigation.ItemSelected += OnBottomNavigationItemSelected;
         }
@@ -93,8 +87,7 @@ namespace Tides.Droid
                 new UIStructures.ListCell(AppResources.preferences, "", "preferences"),
                 new UIStructures.ListCell(AppResources.appExtensions, "", "appExtensions")
             };
-            toolsList = FindViewById<ListView>(Resource.Id.toolsList);
-
+            ListView toolsList = FindViewById<ListView>(Resource.Id.toolsList);
             toolsList.Adapter = new ListCellAdapter(this, toolsListItems);
             toolsList.ItemClick += OnListItemClick;
         }

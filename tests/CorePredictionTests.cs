@@ -9,16 +9,17 @@ namespace Tides.Tests
 {
     public class CorePredictionTests
     {
-        const long P = TidalStreams.HighWaterPeriod;
+        // The mean lunar semidiurnal period, and a spring tide: the new moon of 11 Jan 2024, 11:57 UTC.
+        const long P = 12 * 3600 + 25 * 60 + 14, Spring = 1704974220;
 
         [Fact]
         public void SpringNeapFraction_IsOneAtSpringsAndZeroAtNeaps()
         {
-            TidalStreams.CalculateNeapSpringFraction(TidalStreams.KnownSpring);
+            TidalStreams.CalculateNeapSpringFraction(Spring);
             Assert.Equal(1, TidalStreams.SpringNeapsFraction, 6);
-            TidalStreams.CalculateNeapSpringFraction(TidalStreams.KnownSpring + (long)(29.530589 * 86400 / 4));
+            TidalStreams.CalculateNeapSpringFraction(Spring + (long)(29.530589 * 86400 / 4));
             Assert.Equal(0, TidalStreams.SpringNeapsFraction, 6);
-            TidalStreams.CalculateNeapSpringFraction(TidalStreams.KnownSpring + (long)(29.530589 * 86400 / 2));
+            TidalStreams.CalculateNeapSpringFraction(Spring + (long)(29.530589 * 86400 / 2));
             Assert.Equal(1, TidalStreams.SpringNeapsFraction, 6);
         }
 

@@ -42,10 +42,12 @@ namespace Tides.Tests
             Run("nav menu_tools", "row toolsList 1");
             var rows = Rows("list");
             Assert.Equal(2, rows.Length);
-            Assert.Matches(@"^""Dover"" \| ""Next high waters: \w{3} \d\d \w{3} \d\d:\d\d, \w{3} \d\d \w{3} \d\d:\d\d""$", rows[0]);
+            Assert.Matches(@"^""Dover"" \| ""Next high waters: \w{3} \d\d \w{3} \d\d:\d\d, \w{3} \d\d \w{3} \d\d:\d\d"" \| \(background #f7f7f7\)$", rows[0]);
             Assert.StartsWith("\"Portsmouth\" | \"Next high waters: ", rows[1]);
 
-            Run("row list 1", "nav navigation_email", "dialog E-mail selected");
+            Run("row list 1");
+            Assert.EndsWith("(background #dcdcdc)", Rows("list")[1]);
+            Run("nav navigation_email", "dialog E-mail selected");
             Assert.Equal("message/rfc822", Device.SentIntents.Last().Type);
             Assert.StartsWith("Portsmouth\nNext high waters: ", MailText);
             Assert.DoesNotContain("Dover", MailText);
@@ -71,7 +73,7 @@ namespace Tides.Tests
             Notepad.AddNotepadItem("B", "a\nb");
             Accept();
             Run("nav menu_tools", "row toolsList 1");
-            Assert.Equal(new[] { "\"A\" | \"a\\nb\"", "\"B\" | \"a\"" }, Rows("list"));
+            Assert.Equal(new[] { "\"A\" | \"a\\nb\" | (background #f7f7f7)", "\"B\" | \"a\" | (background #f7f7f7)" }, Rows("list"));
             Run("tap titleLayoutImage", "drag list 0 1");
             Assert.StartsWith("\"B\"", Rows("list")[0]);
             Run("tap list 0 deleteButton");

@@ -74,7 +74,7 @@ namespace Tides.Core.Ports
 
         /// <summary>
         /// False when Config.MAX_FAVOURITES ports are already held. A port already held is not
-        /// added twice. save false leaves the file unwritten.
+        /// added twice. Every caller saves (save is true).
         /// </summary>
         public static bool AddFavourite(Port port, bool save)
         {
@@ -82,10 +82,7 @@ namespace Tides.Core.Ports
                 return false;
             if (!FavouriteItems.Exists(p => p.GetSID() == port.GetSID()))
                 FavouriteItems.Add(port);
-            if (save)
-                favourites.Save();
-            else
-                favourites.RefreshCells();
+            favourites.Save();
             return true;
         }
 

@@ -29,7 +29,6 @@ namespace Tides.Core.Ports
         const string UserPortsFile = "user_ports.json";
         static Ports instance;
         static string loadedFrom;
-        static List<Port> standardPorts;
 
         /// <summary>
         /// Set by the map screen to the port the user picked.
@@ -46,7 +45,7 @@ namespace Tides.Core.Ports
 
         Ports()
         {
-            StandardPorts = standardPorts ?? (standardPorts = Storage.Data<List<StandardPortRecord>>("ports.json").Select(p => new Port(p.sid, p.name, new Coordinate(p.lon, p.lat), p.highWater)).ToList<Port>());
+            StandardPorts = Storage.Data<List<StandardPortRecord>>("ports.json").Select(p => new Port(p.sid, p.name, new Coordinate(p.lon, p.lat), p.highWater)).ToList();
             foreach (var p in Storage.Load(UserPortsFile, new List<UserPortRecord>()))
                 UserPorts.Add(new UserPort(p.sid, p.name, new Coordinate(p.lon, p.lat), p.heightOffset, GetPortByID(p.referenceSID)));
             RefreshCells();

@@ -33,12 +33,11 @@ namespace Tides.Core.TidePrediction
         public string portName = "";
 
         /// <summary>
-        /// "Dover HW+3", "Dover HW-4", "Dover HW"; withTime adds the time (see ToString).
+        /// "Dover HW+3", "Dover HW-4", "Dover HW". The app asks only for the string without the time.
         /// </summary>
         public string PortString(bool withTime)
         {
-            string portString = portName + " HW" + (refOffsetHours == 0 ? "" : refOffsetHours.ToString("+0;-0"));
-            return withTime ? portString + " " + ToString() : portString;
+            return portName + " HW" + (refOffsetHours == 0 ? "" : refOffsetHours.ToString("+0;-0"));
         }
 
         /// <summary>
@@ -58,12 +57,12 @@ namespace Tides.Core.TidePrediction
     /// </summary>
     public static class TidalStreams
     {
-        public const long HighWaterPeriod = 12 * 3600 + 25 * 60 + 14;
+        const long HighWaterPeriod = 12 * 3600 + 25 * 60 + 14;
         const double HalfSynodicMonth = 29.530589 * 86400 / 2;
         /// <summary>
         /// The new moon of 11 Jan 2024, 11:57 UTC.
         /// </summary>
-        public const long KnownSpring = 1704974220;
+        const long KnownSpring = 1704974220;
 
         static List<TidalStreamPoint> stations;
 

@@ -6,9 +6,9 @@ using Tides.Core.Resources;
 namespace Tides.Core.User
 {
     /// <summary>
-    /// The app extensions and which of them the user owns. Held in memory only: ownership comes
-    /// from the billing store (restore or purchase) through ChangeLicenceStatus, and starts empty
-    /// again on another device (Personal folder).
+    /// The app extensions and which of them the user owns (a row's downloaded flag). Held in
+    /// memory only: ownership comes from the billing store (restore or purchase) through
+    /// ChangeLicenceStatus, and starts empty again on another device (Personal folder).
     /// </summary>
     public static class AppLicences
     {
@@ -22,7 +22,6 @@ namespace Tides.Core.User
         static readonly int[] years = { 2018, 2019, 2020, 2021, 2022, 2023, 2024 };
         static string loadedFrom;
         static List<AppLicenseObject> extensions;
-        static HashSet<string> owned;
 
         /// <summary>
         /// Header rows, one row per product (action = product id, downloaded = owned, price from
@@ -30,13 +29,10 @@ namespace Tides.Core.User
         /// </summary>
         public static List<AppLicenseObject> ExtensionsList { get { Load(); return extensions; } }
 
-        static HashSet<string> Owned { get { Load(); return owned; } }
-
         static void Load()
         {
             if (!Storage.Stale(ref loadedFrom))
                 return;
-            owned = new HashSet<string>();
             extensions = new List<AppLicenseObject> { Header("Annual tide predictions") };
             extensions.AddRange(years.Select(year => Row("licence" + year, year + " tide predictions", "Other dates and atlas hours in " + year)));
             extensions.Add(Header("Tidal stream atlases"));
@@ -58,34 +54,28 @@ namespace Tides.Core.User
 
         static AppLicenseObject Row(string id, string heading, string subheading) => new AppLicenseObject { action = id, heading = heading, subheading = subheading };
 
+        static List<AppLicenseObject> Rows(string id) => ExtensionsList.FindAll(row => row.action == id);
+
         public static void ClearLicences()
         {
-            Owned.Clear();
-            extensions.ForEach(row => row.downloaded = false);
+            ExtensionsList.ForEach(row => row.downloaded = false);
         }
 
-        /// <summary>
-        /// Marks a product owned or not, and ticks its row if it has one.
-        /// </summary>
         public static void ChangeLicenceStatus(string id, bool isOwned)
         {
-            if (isOwned)
-                Owned.Add(id);
-            else
-                Owned.Remove(id);
-            extensions.Where(row => !row.isHeader && row.action == id).ToList().ForEach(row => row.downloaded = isOwned);
+            Rows(id).ForEach(row => row.downloaded = isOwned);
         }
 
-        public static bool CheckLicenceStatus(string id) => Owned.Contains(id);
+        public static bool CheckLicenceStatus(string id) => Rows(id).Exists(row => row.downloaded);
 
         public static void UpdateExtensionsListPrice(string id, string price, string currency)
         {
-            ExtensionsList.Where(row => row.action == id).ToList().ForEach(row => row.price = price);
+            Rows(id).ForEach(row => row.price = price);
         }
 
         public static bool HasYearLicence(int year) => CheckLicenceStatus("licence" + year);
 
-        public static bool AnyYearLicensePurchased => OwnedYears().Any();
+        public static bool AnyYearLicensePurchased => years.Any(HasYearLicence);
 
         /// <summary>
         /// "Today", then each year whose licence ("licence" + year) is owned, in order.
@@ -93,13 +83,8 @@ namespace Tides.Core.User
         public static List<string> GetYearList()
         {
             var list = new List<string> { AppResources.today };
-            list.AddRange(OwnedYears().Select(year => year.ToString()));
+            list.AddRange(years.Where(HasYearLicence).Select(year => year.ToString()));
             return list;
-        }
-
-        static IEnumerable<int> OwnedYears()
-        {
-            return Owned.Select(id => id.Length == 11 && id.StartsWith("licence") && int.TryParse(id.Substring(7), out int year) ? year : 0).Where(year => year > 0).OrderBy(year => year);
         }
 
         /// <summary>

@@ -12,8 +12,8 @@ using Android.Views;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
-    public enum DialogFragmentStyle { Normal = 0, NoTitle = 1, NoFrame = 2, NoInput = 3 }
+    public enum Result { Canceled = 0 }
+    public enum DialogFragmentStyle { Normal = 0 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -46,7 +46,7 @@ namespace Android.App
         public Intent Intent { get; set; }
         public bool IsFinishing { get; internal set; }
         public bool IsChangingConfigurations { get; internal set; }
-        public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
+        public ScreenOrientation RequestedOrientation { get; set; }
         public FragmentManager FragmentManager { get; }
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
 
@@ -59,17 +59,15 @@ namespace Android.App
         public virtual void OnBackPressed() => Finish();
 
         public void SetContentView(int layoutResID) => ContentView = LayoutInflater.Inflate(layoutResID, null);
-        public void SetContentView(View view) => ContentView = view;
         public View FindViewById(int id) => ContentView?.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 
-        public override void StartActivity(Intent intent) => DeviceHost.Current.StartActivity(intent, this, -1);
         public void StartActivityForResult(Intent intent, int requestCode) => DeviceHost.Current.StartActivity(intent, this, requestCode);
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
         public void RunOnUiThread(Action action) => DeviceHost.Current.Looper.RunOnUiThread(action);
 
         /// <summary>Closed on the next turn of the looper: the caller gets OnActivityResult and resumes.</summary>
-        public virtual void Finish()
+        public void Finish()
         {
             if (IsFinishing) return;
             IsFinishing = true;

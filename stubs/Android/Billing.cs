@@ -37,9 +37,9 @@ namespace Android.Device
 
 namespace Plugin.InAppBilling
 {
-    public enum ItemType { InAppPurchase, Subscription }
+    public enum ItemType { InAppPurchase }
 
-    public enum PurchaseError { GeneralError, UserCancelled }
+    public enum PurchaseError { UserCancelled }
 
     public class InAppBillingPurchaseException(PurchaseError error) : Exception(error.ToString())
     {
@@ -82,7 +82,6 @@ namespace Xamarin.InAppBilling
     public static class ItemType
     {
         public const string Product = "inapp";
-        public const string Subscription = "subs";
     }
 
     public class Product
@@ -100,10 +99,7 @@ namespace SaneInAppBillingHandler
 {
     using Xamarin.InAppBilling;
 
-    public class InAppBillingException : Exception
-    {
-        public InAppBillingException(string message) : base(message) { }
-    }
+    public class InAppBillingException : Exception { }
 
     public class SaneInAppBillingHandler
     {

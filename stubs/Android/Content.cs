@@ -12,10 +12,10 @@ using Android.OS;
 
 namespace Android.Content
 {
-    public enum FileCreationMode { Private = 0, WorldReadable = 1, WorldWriteable = 2, Append = 32768 }
+    public enum FileCreationMode { Private = 0 }
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, NoHistory = 0x40000000 }
+    public enum ActivityFlags { NewTask = 0x10000000 }
 
     public class DialogClickEventArgs : EventArgs
     {
@@ -23,14 +23,12 @@ namespace Android.Content
         public int Which { get; }
     }
 
-    public interface IDialogInterface { void Dismiss(); void Cancel(); }
-
     public class Context : Java.Lang.Object
     {
         public const string LayoutInflaterService = "layout_inflater";
         public const string LocationService = "location";
 
-        public virtual Resources Resources => DeviceHost.Current.Resources;
+        public Resources Resources => DeviceHost.Current.Resources;
         public AssetManager Assets => new AssetManager();
         public Context ApplicationContext => App.Application.Context;
         public string PackageName => DeviceHost.Current.PackageName;
@@ -38,20 +36,19 @@ namespace Android.Content
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => new SharedPreferences(name);
 
-        public virtual Java.Lang.Object GetSystemService(string name) => name switch
+        public Java.Lang.Object GetSystemService(string name) => name switch
         {
             LayoutInflaterService => new Views.LayoutInflater(this),
             LocationService => new Locations.LocationManager(),
             _ => null
         };
 
-        public virtual void StartActivity(Intent intent) => DeviceHost.Current.StartActivity(intent, null, -1);
+        public void StartActivity(Intent intent) => DeviceHost.Current.StartActivity(intent, null, -1);
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
     }
 
     public class Intent : Java.Lang.Object
     {
-        public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionChooser = "android.intent.action.CHOOSER";
@@ -70,11 +67,11 @@ namespace Android.Content
         public string Type { get; set; }
         public Android.Net.Uri Data { get; set; }
         public Type Component { get; set; }
-        public ActivityFlags Flags { get; set; }
         public Bundle Extras { get; } = new Bundle();
 
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetType(string type) { Type = type; return this; }
+        public ActivityFlags Flags { get; private set; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent PutExtra(string name, string value) { Extras.Put(name, value); return this; }
         public Intent PutExtra(string name, string[] value) { Extras.Put(name, value); return this; }
@@ -84,7 +81,7 @@ namespace Android.Content
         public bool HasExtra(string name) => Extras.ContainsKey(name);
         public string GetStringExtra(string name) => Extras.Get(name) as string;
         public int GetIntExtra(string name, int defaultValue) => Extras.Get(name) is int i ? i : defaultValue;
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras.GetBoolean(name, defaultValue);
+        public bool GetBooleanExtra(string name, bool defaultValue) => Extras.Get(name) is bool b ? b : defaultValue;
 
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
@@ -95,6 +92,7 @@ namespace Android.Content
             if (Action != null) parts.Add("act=" + Action);
             if (Data != null) parts.Add("dat=" + Data);
             if (Type != null) parts.Add("type=" + Type);
+            if (Flags != 0) parts.Add("flg=0x" + ((int)Flags).ToString("x"));
             if (Component != null) parts.Add("cmp=" + Component.Name);
             parts.AddRange(Extras.Keys.Select(k => k + "=" + Bundle.Show(Extras.Get(k))));
             return "{" + string.Join(" ", parts) + "}";
@@ -172,13 +170,12 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Behind = 3, Sensor = 4, Nosensor = 5, SensorLandscape = 6, SensorPortrait = 7 }
+    public enum ScreenOrientation { Portrait = 1, SensorPortrait = 7 }
 
     [Flags]
-    public enum ConfigChanges { Keyboard = 16, KeyboardHidden = 32, Orientation = 128, ScreenLayout = 256, UiMode = 512, ScreenSize = 1024, SmallestScreenSize = 2048 }
+    public enum ConfigChanges { Orientation = 128, ScreenLayout = 256, ScreenSize = 1024 }
 
-    [Flags]
-    public enum PackageInfoFlags { Activities = 1, MetaData = 128 }
+    public enum PackageInfoFlags { }
 
     public class PackageInfo : Java.Lang.Object
     {
@@ -188,42 +185,28 @@ namespace Android.Content.PM
 
     public class PackageManager : Java.Lang.Object
     {
-        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
-        {
-            var h = DeviceHost.Current;
-            if (packageName != h.PackageName) throw new Exception("NameNotFoundException: " + packageName);
-            return new PackageInfo { VersionName = h.VersionName, VersionCode = h.VersionCode };
-        }
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) =>
+            new PackageInfo { VersionName = DeviceHost.Current.VersionName, VersionCode = DeviceHost.Current.VersionCode };
     }
 }
 
 namespace Android.Content.Res
 {
-    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
+    public class Configuration : Java.Lang.Object { }
 
-    public class Configuration : Java.Lang.Object
-    {
-        public Orientation Orientation { get; set; } = Orientation.Portrait;
-    }
-
-    public class ColorStateList : Java.Lang.Object
-    {
-        readonly int color;
-        public ColorStateList(int color) { this.color = color; }
-    }
+    public class ColorStateList : Java.Lang.Object { }
 
     public class Resources : Java.Lang.Object
     {
         public class NotFoundException : Exception { public NotFoundException(string message) : base(message) { } }
 
         public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics();
-        public Configuration Configuration { get; } = new Configuration();
 
         string Value(string kind, int id) =>
             DeviceHost.Current.ValueOf(kind, id) ?? throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
 
         public bool GetBoolean(int id) => bool.Parse(Value("bool", id));
-        public ColorStateList GetColorStateList(int id) => new ColorStateList(Graphics.Color.ParseColor(Value("color", id)).ToArgb());
+        public ColorStateList GetColorStateList(int id) { Value("color", id); return new ColorStateList(); }
     }
 
     public class AssetManager : Java.Lang.Object
@@ -247,13 +230,11 @@ namespace Android.OS
         public void PutIntArray(string key, int[] value) => Put(key, value);
         public void PutBooleanArray(string key, bool[] value) => Put(key, value);
         public bool GetBoolean(string key) => Get(key, false);
-        public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
         public int[] GetIntArray(string key) => Get<int[]>(key, null);
         public bool[] GetBooleanArray(string key) => Get<bool[]>(key, null);
 
         internal static string Show(object v) => v switch
         {
-            string[] a => "[" + string.Join(", ", a) + "]",
             System.Collections.IEnumerable e and not string => "[" + string.Join(", ", e.Cast<object>()) + "]",
             _ => v?.ToString()
         };
@@ -262,10 +243,7 @@ namespace Android.OS
 
 namespace Android.Util
 {
-    public interface IAttributeSet
-    {
-        string GetAttributeValue(string namespaceUri, string name);
-    }
+    public interface IAttributeSet { }
 
     public class DisplayMetrics : Java.Lang.Object
     {
@@ -282,14 +260,6 @@ namespace Android.Graphics
         public byte R, G, B, A;
         public Color(int r, int g, int b) : this(r, g, b, 255) { }
         public Color(int r, int g, int b, int a) { R = (byte)r; G = (byte)g; B = (byte)b; A = (byte)a; }
-        public Color(int argb) : this((argb >> 16) & 255, (argb >> 8) & 255, argb & 255, (argb >> 24) & 255) { }
-        public int ToArgb() => A << 24 | R << 16 | G << 8 | B;
-
-        public static Color ParseColor(string s)
-        {
-            uint v = Convert.ToUInt32(s.TrimStart('#'), 16);
-            return new Color((int)(s.Length <= 7 ? v | 0xff000000 : v));
-        }
 
         public static Color Transparent => new Color(0, 0, 0, 0);
         public static Color White => new Color(255, 255, 255);
@@ -313,8 +283,6 @@ namespace Android.Locations
 {
     public class Location : Java.Lang.Object
     {
-        public Location(string provider) { Provider = provider; }
-        public string Provider { get; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
     }
@@ -325,6 +293,6 @@ namespace Android.Locations
         public const string GpsProvider = "gps";
 
         public Location GetLastKnownLocation(string provider) =>
-            new Location(provider) { Latitude = DeviceHost.Latitude, Longitude = DeviceHost.Longitude };
+            new Location { Latitude = DeviceHost.Latitude, Longitude = DeviceHost.Longitude };
     }
 }

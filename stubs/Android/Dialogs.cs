@@ -9,9 +9,9 @@ using Android.Widget;
 
 namespace Android.App
 {
-    public enum ProgressDialogStyle { Spinner = 0, Horizontal = 1 }
+    public enum ProgressDialogStyle { Spinner = 0 }
 
-    public class Dialog : Java.Lang.Object, IDialogInterface
+    public class Dialog : Java.Lang.Object
     {
         public const int Positive = -1, Negative = -2, Neutral = -3;
 
@@ -55,7 +55,7 @@ namespace Android.App
         }
 
         /// <summary>An item (which >= 0) or a button (Positive, Negative, Neutral): its handler, then dismiss.</summary>
-        internal virtual void Choose(int which)
+        internal void Choose(int which)
         {
             var handler = which >= 0 ? ItemHandler : Buttons[which].Handler;
             handler?.Invoke(this, new DialogClickEventArgs(which));
@@ -79,21 +79,17 @@ namespace Android.App
     /// <summary>Shows a DatePicker bounded by its MinDate/MaxDate; OK raises DateSet with the date shown.</summary>
     public class DatePickerDialog : AlertDialog
     {
-        public class DateSetEventArgs(DatePicker view, int year, int monthOfYear, int dayOfMonth) : EventArgs
+        public class DateSetEventArgs(DateTime date) : EventArgs
         {
-            public DatePicker View { get; } = view;
-            public int Year { get; } = year;
-            public int MonthOfYear { get; } = monthOfYear;
-            public int DayOfMonth { get; } = dayOfMonth;
-            public DateTime Date => new DateTime(Year, MonthOfYear + 1, DayOfMonth);
+            public DateTime Date { get; } = date;
         }
 
         public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth) : base(context)
         {
-            DatePicker = new DatePicker(context);
+            DatePicker = new DatePicker(context, null);
             DatePicker.UpdateDate(year, monthOfYear, dayOfMonth);
             if (callBack != null) DateSet += callBack;
-            Buttons[Positive] = ("OK", (s, e) => DateSet?.Invoke(this, new DateSetEventArgs(DatePicker, DatePicker.Date.Year, DatePicker.Date.Month - 1, DatePicker.Date.Day)));
+            Buttons[Positive] = ("OK", (s, e) => DateSet?.Invoke(this, new DateSetEventArgs(DatePicker.Date)));
             Buttons[Negative] = ("Cancel", null);
         }
 

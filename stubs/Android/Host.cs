@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
 using Android.App;
@@ -38,14 +37,6 @@ namespace Android.Device
 
         public void Post(Action action) => Post(_ => action(), null);
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Thread.CurrentThread == thread) { d(state); return; }
-            using var done = new ManualResetEventSlim();
-            Post(s => { try { d(s); } finally { done.Set(); } }, state);
-            done.Wait();
-        }
-
         public override void OperationStarted() => Interlocked.Increment(ref operations);
 
         public override void OperationCompleted()
@@ -53,8 +44,6 @@ namespace Android.Device
             Interlocked.Decrement(ref operations);
             lock (queue) Monitor.PulseAll(queue);
         }
-
-        public override SynchronizationContext CreateCopy() => this;
 
         public void RunOnUiThread(Action action)
         {
@@ -138,26 +127,23 @@ namespace Android.Device
             CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = locale;
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = locale;
 
-            string baseDir = new[] { AppContext.BaseDirectory, Path.GetDirectoryName(app.Location) }
-                .FirstOrDefault(d => Directory.Exists(Path.Combine(d, "Resources"))) ?? AppContext.BaseDirectory;
+            string baseDir = AppContext.BaseDirectory;
             resFolder = Path.Combine(baseDir, "Resources");
             AssetsFolder = Path.Combine(baseDir, "Assets");
             types = app.GetTypes().Concat(typeof(DeviceHost).Assembly.GetTypes()).ToList();
 
-            var resource = app.GetTypes().FirstOrDefault(t => t.Name == "Resource" && t.DeclaringType == null);
-            foreach (var kind in resource?.GetNestedTypes() ?? Type.EmptyTypes)
+            foreach (var kind in app.GetTypes().First(t => t.Name == "Resource" && t.DeclaringType == null).GetNestedTypes())
                 foreach (var f in kind.GetFields().Where(f => f.IsLiteral && f.FieldType == typeof(int)))
                     Register(kind.Name.ToLowerInvariant(), f.Name, (int)f.GetRawConstantValue());
             foreach (var file in Files("values"))
                 foreach (var e in XDocument.Load(file).Root.Elements().Where(e => e.Attribute("name") != null))
                     values[((string)e.Attribute("type") ?? e.Name.LocalName) + "/" + (string)e.Attribute("name")] = e.Value.Trim();
 
-            var manifest = new[] { Path.Combine(baseDir, "Properties", "AndroidManifest.xml"), Path.Combine(baseDir, "AndroidManifest.xml") }.FirstOrDefault(File.Exists);
             XNamespace android = "http://schemas.android.com/apk/res/android";
-            var root = manifest != null ? XDocument.Load(manifest).Root : null;
-            PackageName = (string)root?.Attribute("package") ?? app.GetName().Name.ToLowerInvariant();
-            VersionName = (string)root?.Attribute(android + "versionName") ?? "1.0";
-            VersionCode = int.Parse((string)root?.Attribute(android + "versionCode") ?? "1");
+            var root = XDocument.Load(Path.Combine(baseDir, "Properties", "AndroidManifest.xml")).Root;
+            PackageName = (string)root.Attribute("package");
+            VersionName = (string)root.Attribute(android + "versionName");
+            VersionCode = (int)root.Attribute(android + "versionCode");
 
             Application.Context = new Application();
             BillingStore.Reset();
@@ -174,25 +160,22 @@ namespace Android.Device
 
         internal int IdOf(string kind, string name)
         {
-            if (kind == "bool") kind = "boolean";
             if (ids.TryGetValue(kind, out var map) && map.TryGetValue(name, out int id)) return id;
             Register(kind, name, ++nextId);
             return nextId;
         }
 
-        /// <summary>The id of a reference such as "@+id/name", "@drawable/name" or "@android:id/name"; 0 for none.</summary>
+        /// <summary>The id of a reference such as "@+id/name".</summary>
         internal int IdOf(string reference)
         {
-            var m = Regex.Match(reference ?? "", @"^@\+?(?:android:)?(\w+)/(.+)$");
-            return m.Success ? IdOf(m.Groups[1].Value, m.Groups[2].Value) : 0;
+            var parts = reference.TrimStart('@', '+').Split('/');
+            return IdOf(parts[0], parts[1]);
         }
 
         internal string NameOf(int id) => names.TryGetValue(id, out var n) ? n : null;
         internal string ValueOf(string kind, int id) => NameOf(id) is string n && values.TryGetValue(kind + "/" + n, out var v) ? v : null;
-        internal string Text(string s) => s != null && s.StartsWith("@string/") ? values.GetValueOrDefault("string/" + s.Substring(8), s.Substring(8)) : s;
 
-        IEnumerable<string> Files(string folder) =>
-            Directory.Exists(Path.Combine(resFolder, folder)) ? Directory.GetFiles(Path.Combine(resFolder, folder), "*.xml") : Enumerable.Empty<string>();
+        IEnumerable<string> Files(string folder) => Directory.GetFiles(Path.Combine(resFolder, folder), "*.xml");
 
         internal XDocument LoadXml(string folder, int id)
         {
@@ -220,9 +203,7 @@ namespace Android.Device
 
         void Create(Intent intent, Activity caller, int requestCode, Bundle state)
         {
-            Activity a;
-            try { a = (Activity)Activator.CreateInstance(intent.Component); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(e.InnerException); throw; }
+            var a = (Activity)Activator.CreateInstance(intent.Component);
             a.Intent = intent; a.Caller = caller; a.RequestCode = requestCode;
             stack.Add(a);
             a.OnCreate(state);
@@ -294,15 +275,14 @@ namespace Android.Device
         {
             var main = app.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new InvalidOperationException("No activity has MainLauncher = true");
-            return Exec(TimeLimit, () => StartActivity(new Intent(Intent.ActionMain) { Component = main }, null, -1));
+            return Exec(TimeLimit, () => StartActivity(new Intent { Component = main }, null, -1));
         }
 
         /// <summary>One command of the start (DESIGN.md): screen, tap, row, hold, drag, nav, type, dialog, date, touch,
-        /// shot, back, rotate, wait, quit.</summary>
+        /// shot, back, rotate, wait (the start itself reads quit).</summary>
         public string Run(string command)
         {
             var w = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (w.Length == 0) return "";
             string Rest(int from) => string.Join(' ', command.Trim().Split(' ', from + 1, StringSplitOptions.RemoveEmptyEntries).Skip(from));
             int N(int i) => i < w.Length && int.TryParse(w[i], out int n) ? n : throw new CommandException("expected a number: " + command);
             switch (w[0])
@@ -310,7 +290,7 @@ namespace Android.Device
                 case "screen": Steps(TimeLimit, Array.Empty<Action>()); return log + Screen();
                 case "tap" when w.Length >= 4: return Exec(TimeLimit, () => Tap(RowView(List(w[1]), N(2)).FindViewById(IdOf("id", w[3])) ?? throw new CommandException("no view " + w[3] + " in row " + w[2])));
                 case "tap" when w.Length == 2: return Exec(TimeLimit, () => Tap(Find(w[1])));
-                case "row" when w.Length == 3: return Exec(TimeLimit, () => { var l = List(w[1]); l.PerformItemClick(RowView(l, N(2)), N(2), l.Adapter.GetItemId(N(2))); });
+                case "row" when w.Length == 3: return Exec(TimeLimit, () => { var l = List(w[1]); RowView(l, N(2)); l.PerformItemClick(N(2)); });
                 case "hold" when w.Length == 3: return Exec(TimeLimit, Touch(w[1], "down", N(2)), () => LongClick(List(w[1]), N(2)), Touch(w[1], "up", N(2)));
                 case "drag" when w.Length == 4:
                     {
@@ -353,7 +333,6 @@ namespace Android.Device
                         if (w.Length > 1) Thread.Sleep(TimeSpan.FromSeconds(s));
                         return Exec(s);
                     }
-                case "quit": return "";
                 default: return "? unknown command: " + command + "\n";
             }
         }
@@ -377,7 +356,8 @@ namespace Android.Device
         View Find(string idName)
         {
             int id = IdOf("id", idName);
-            var v = Root()?.Find(x => x.Id == id && Shown(x)) ?? Root()?.Find(x => x.Id == id);
+            var root = Root();
+            var v = root?.Find(x => x.Id == id && Shown(x)) ?? root?.Find(x => x.Id == id);
             if (v == null) throw new CommandException("no view " + idName);
             if (!Shown(v)) throw new CommandException(idName + " is not visible");
             return v;
@@ -394,7 +374,7 @@ namespace Android.Device
             v.PerformClick();
         }
 
-        static void LongClick(ListView list, int pos) => list.PerformItemLongClick(RowView(list, pos), pos, list.Adapter.GetItemId(pos));
+        static void LongClick(ListView list, int pos) { RowView(list, pos); list.PerformItemLongClick(pos); }
 
         Action Touch(string listId, string what, int pos, int dy = 0) => () =>
         {
@@ -409,24 +389,24 @@ namespace Android.Device
             int id = IdOf("id", idName);
             var bar = Root().Find(v => v is NavigationBarView n && n.Menu.FindItem(id) != null && Shown(v)) as NavigationBarView
                 ?? throw new CommandException("no bottom bar item " + idName);
-            var item = bar.Menu.FindItem(id);
-            if (!((Views.MenuItem)item).IsVisible || !((Views.MenuItem)item).IsEnabled) throw new CommandException(idName + " is disabled");
+            var item = (Views.MenuItem)bar.Menu.FindItem(id);
+            if (!item.IsVisible || !item.IsEnabled) throw new CommandException(idName + " is disabled");
             bar.Select(item);
         }
 
         void Choose(string what)
         {
             var d = Top?.Windows.OfType<Dialog>().LastOrDefault() ?? throw new CommandException("no dialog");
-            var button = d.Buttons.Where(b => b.Value.Text != null && string.Equals(b.Value.Text, what, StringComparison.OrdinalIgnoreCase)).Select(b => (int?)b.Key).FirstOrDefault();
+            bool Same(string s) => string.Equals(s, what, StringComparison.OrdinalIgnoreCase);
+            var items = d.Items ?? Array.Empty<string>();
             int which = what switch
             {
                 "positive" => Dialog.Positive,
                 "negative" => Dialog.Negative,
                 "neutral" => Dialog.Neutral,
-                _ when int.TryParse(what, out int i) && d.Items != null && i >= 0 && i < d.Items.Length => i,
-                _ when d.Items != null && Array.FindIndex(d.Items, s => string.Equals(s, what, StringComparison.OrdinalIgnoreCase)) is int i && i >= 0 => i,
-                _ when button.HasValue => button.Value,
-                _ => throw new CommandException("the dialog has no " + what)
+                _ when int.TryParse(what, out int i) && i >= 0 && i < items.Length => i,
+                _ when Array.FindIndex(items, Same) is int i && i >= 0 => i,
+                _ => d.Buttons.Where(b => Same(b.Value.Text)).Select(b => (int?)b.Key).FirstOrDefault() ?? throw new CommandException("the dialog has no " + what)
             };
             if (which < 0 && !d.Buttons.ContainsKey(which)) throw new CommandException("the dialog has no " + what + " button");
             d.Choose(which);
@@ -447,11 +427,9 @@ namespace Android.Device
         void Rotate()
         {
             var a = Top ?? throw new CommandException("the app is closed");
-            var config = Resources.Configuration;
-            config.Orientation = config.Orientation == Content.Res.Orientation.Portrait ? Content.Res.Orientation.Landscape : Content.Res.Orientation.Portrait;
             if ((a.GetType().GetCustomAttribute<ActivityAttribute>()?.ConfigurationChanges ?? 0).HasFlag(ConfigChanges.Orientation))
             {
-                a.OnConfigurationChanged(config);
+                a.OnConfigurationChanged(new Content.Res.Configuration());
                 return;
             }
             a.IsChangingConfigurations = true;
@@ -486,7 +464,7 @@ namespace Android.Device
 
         static string Q(string s) => "\"" + (s.Length > 160 ? s.Substring(0, 160) + "…" : s).Replace("\n", "\\n") + "\"";
 
-        static readonly Type[] plain = { typeof(ViewGroup), typeof(LinearLayout), typeof(RelativeLayout), typeof(FrameLayout), typeof(ScrollView), typeof(RadioGroup), typeof(AndroidX.AppCompat.Widget.Toolbar) };
+        static readonly Type[] plain = { typeof(LinearLayout), typeof(ScrollView), typeof(RadioGroup), typeof(AndroidX.AppCompat.Widget.Toolbar) };
 
         /// <summary>The top activity, then each dialog, popup or picker on top: every visible view with its id name, type,
         /// text, state and image, and list rows by position.</summary>
@@ -544,8 +522,9 @@ namespace Android.Device
         void RowParts(View v, List<string> texts)
         {
             if (v.Visibility != ViewStates.Visible) return;
-            texts.AddRange(Parts(v));
+            // A row's own state (its background) follows the texts of the views in it.
             foreach (var c in v.Children) RowParts(c, texts);
+            texts.AddRange(Parts(v));
         }
 
         List<string> Parts(View v)
@@ -559,6 +538,7 @@ namespace Android.Device
                 parts.Add(string.Join(" | ", ((Menu)n.Menu).Items.Where(m => m.IsVisible).Select(m =>
                     NameOf(m.ItemId) + (m.Title != null ? " " + Q(m.Title) : "") + (m.IsChecked ? " *" : "") + (m.IsEnabled ? "" : " (disabled)"))));
             if (!v.Enabled) parts.Add("(disabled)");
+            if (v.BackgroundColor is Android.Graphics.Color b && b.A != 0) parts.Add($"(background #{b.R:x2}{b.G:x2}{b.B:x2})");
             return parts;
         }
     }

@@ -37,7 +37,6 @@ namespace Android.Runtime
 {
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public class GeneratedEnumAttribute : Attribute { }
-
 }
 
 namespace Android
@@ -65,7 +64,7 @@ namespace Android.Net
     }
 }
 
-namespace Android.Webkit { public class WebView : Android.Views.ViewGroup { public WebView(Android.Content.Context context) : base(context) { } } }
+namespace Android.Webkit { public class WebView { } }
 namespace Android.Provider { public static class Settings { } }
 namespace Android.Annotation { public class TargetApiAttribute : Attribute { } }
 namespace Android.Text.Method { public class LinkMovementMethod : Java.Lang.Object { } }
@@ -94,7 +93,7 @@ namespace Plugin.CurrentActivity
 
 namespace Plugin.DeviceInfo.Abstractions
 {
-    public enum Platform { Unknown, Android, iOS, WindowsPhone, Windows, macOS, tvOS, watchOS }
+    public enum Platform { Android }
 }
 
 namespace Plugin.DeviceInfo

@@ -9,7 +9,6 @@ using Android.Content;
 using Android.Device;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.OS;
 using Android.Util;
 
 namespace Android.Views
@@ -17,17 +16,12 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
     [Flags]
-    public enum GravityFlags { NoGravity = 0, Left = 3, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1, Center = 17, Start = 8388611, End = 8388613 }
+    public enum GravityFlags { CenterVertical = 16, Center = 17 }
 
     [Flags]
-    public enum SoftInput { StateUnspecified = 0, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48 }
+    public enum SoftInput { AdjustPan = 32 }
 
-    public enum MotionEventActions
-    {
-        Down = 0, Up = 1, Move = 2, Cancel = 3, Outside = 4, PointerDown = 5, PointerUp = 6,
-        Pointer1Down = 5, Pointer1Up = 6, Pointer2Down = 261, Pointer2Up = 262, Pointer3Down = 517, Pointer3Up = 518,
-        Mask = 255, PointerIndexMask = 65280, PointerIndexShift = 8
-    }
+    public enum MotionEventActions { Down = 0, Up = 1, Move = 2, Cancel = 3, PointerDown = 5, PointerUp = 6, Pointer2Down = 261, Pointer2Up = 262 }
 
     public class MotionEvent : Java.Lang.Object
     {
@@ -54,26 +48,22 @@ namespace Android.Views
 
         public View(Context context) { Context = context; }
         public View(Context context, IAttributeSet attrs) : this(context) { }
-        public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context) { }
 
         public Context Context { get; }
         public Content.Res.Resources Resources => Context.Resources;
         public int Id { get; set; } = -1;
         public ViewStates Visibility { get; set; }
-        public virtual bool Enabled { get; set; } = true;
+        public bool Enabled { get; set; } = true;
         public float Alpha { get; set; } = 1f;
         public float TranslationY { get; set; }
         public IViewParent Parent { get; internal set; }
-        public int Top { get; internal set; }
-        public int Width { get; internal set; }
-        public int Height { get; internal set; }
-        public Color BackgroundColor { get; private set; } = Color.Transparent;
 
         public event EventHandler Click;
         public event EventHandler<TouchEventArgs> Touch;
 
         public Java.Lang.Object GetTag(int key) => tags.TryGetValue(key, out var v) ? v : null;
         public void SetTag(int key, Java.Lang.Object tag) => tags[key] = tag;
+        public Color? BackgroundColor { get; private set; }
         public void SetBackgroundColor(Color color) => BackgroundColor = color;
         public void ClearAnimation() { }
 
@@ -84,18 +74,13 @@ namespace Android.Views
             return true;
         }
 
-        public virtual bool DispatchTouchEvent(MotionEvent e)
+        public bool DispatchTouchEvent(MotionEvent e)
         {
-            if (Touch != null && Enabled)
-            {
-                var args = new TouchEventArgs(true, e);
-                Touch(this, args);
-                if (args.Handled) return true;
-            }
-            return OnTouchEvent(e);
+            if (Touch == null || !Enabled) return false;
+            var args = new TouchEventArgs(true, e);
+            Touch(this, args);
+            return args.Handled;
         }
-
-        public virtual bool OnTouchEvent(MotionEvent e) => false;
         public virtual void Invalidate() { }
         public bool Post(Action action) { DeviceHost.Current.Looper.Post(action); return true; }
         public ViewPropertyAnimator Animate() => new ViewPropertyAnimator(this);
@@ -111,9 +96,7 @@ namespace Android.Views
     public class ViewGroup : View, IViewParent
     {
         readonly List<View> children = new();
-        public ViewGroup(Context context) : base(context) { }
         public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public int ChildCount => children.Count;
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
@@ -189,102 +172,61 @@ namespace Android.Views
                 Items.Add(new MenuItem
                 {
                     ItemId = h.IdOf(LayoutInflater.A(e, "id")),
-                    Title = h.Text(LayoutInflater.A(e, "title")),
+                    Title = LayoutInflater.A(e, "title"),
                     IsVisible = LayoutInflater.A(e, "visible") != "false",
-                    IsEnabled = LayoutInflater.A(e, "enabled") != "false",
-                    IsChecked = LayoutInflater.A(e, "checked") == "true",
                 });
             }
         }
     }
 
     /// <summary>Builds a view tree from Resources/layout/NAME.xml: element names map to the stand-in widgets, dotted
-    /// names to the app's class of that name (namespace case ignored); android:id, text, visibility, enabled,
-    /// checked, src and app:menu are read; &lt;fragment android:name&gt; creates and registers the fragment;
-    /// &lt;include layout&gt; inflates that layout in place.</summary>
+    /// names to the app's class of that name (namespace case ignored); android:id, text and visibility are read;
+    /// &lt;fragment android:name&gt; creates and registers the fragment.</summary>
     public class LayoutInflater : Java.Lang.Object
     {
         static readonly Dictionary<string, Type> widgets = new(StringComparer.OrdinalIgnoreCase)
         {
-            ["View"] = typeof(View), ["TextView"] = typeof(Widget.TextView), ["Button"] = typeof(Widget.Button), ["EditText"] = typeof(Widget.EditText),
+            ["TextView"] = typeof(Widget.TextView), ["Button"] = typeof(Widget.Button), ["EditText"] = typeof(Widget.EditText),
             ["ImageView"] = typeof(Widget.ImageView), ["ImageButton"] = typeof(Widget.ImageButton), ["ListView"] = typeof(Widget.ListView),
             ["RadioButton"] = typeof(Widget.RadioButton), ["RadioGroup"] = typeof(Widget.RadioGroup), ["ProgressBar"] = typeof(Widget.ProgressBar),
-            ["LinearLayout"] = typeof(Widget.LinearLayout), ["RelativeLayout"] = typeof(Widget.RelativeLayout),
-            ["FrameLayout"] = typeof(Widget.FrameLayout), ["ScrollView"] = typeof(Widget.ScrollView),
-            ["Toolbar"] = typeof(AndroidX.AppCompat.Widget.Toolbar), ["BottomNavigationView"] = typeof(Google.Android.Material.BottomNavigation.BottomNavigationView),
-            ["SKCanvasView"] = typeof(SkiaSharp.Views.Android.SKCanvasView),
+            ["LinearLayout"] = typeof(Widget.LinearLayout), ["ScrollView"] = typeof(Widget.ScrollView),
         };
 
         readonly Context context;
         internal LayoutInflater(Context context) { this.context = context; }
 
-        public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
-
-        public View Inflate(int resource, ViewGroup root, bool attachToRoot)
-        {
-            var view = Build(DeviceHost.Current.LoadXml("layout", resource).Root);
-            if (root == null || !attachToRoot) return view;
-            root.AddView(view);
-            return root;
-        }
+        /// <summary>The app passes no root to attach to, so the built view is returned as is.</summary>
+        public View Inflate(int resource, ViewGroup root) => Build(DeviceHost.Current.LoadXml("layout", resource).Root);
+        public View Inflate(int resource, ViewGroup root, bool attachToRoot) => Inflate(resource, root);
 
         internal static string A(XElement e, string name) => (string)e.Attributes().FirstOrDefault(a => a.Name.LocalName == name);
-
-        class Attrs : IAttributeSet
-        {
-            readonly XElement e;
-            public Attrs(XElement e) { this.e = e; }
-            public string GetAttributeValue(string namespaceUri, string name) => A(e, name);
-        }
 
         View Build(XElement e)
         {
             var h = DeviceHost.Current;
             string tag = e.Name.LocalName;
-            if (tag == "include")
-            {
-                var inc = Inflate(h.IdOf(A(e, "layout")), null);
-                if (A(e, "id") != null) inc.Id = h.IdOf(A(e, "id"));
-                return inc;
-            }
             if (tag == "fragment") return BuildFragment(e);
-            var type = TypeFor(tag, e.HasElements);
-            if (type == null) return null;
-            var ctor = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
+            var type = (tag.Contains('.') ? h.AppType(tag) : widgets.GetValueOrDefault(tag)) ?? throw new InvalidOperationException("Unknown view " + tag);
             View v;
-            try { v = (View)(ctor != null ? ctor.Invoke(new object[] { context, new Attrs(e) }) : Activator.CreateInstance(type, context)); }
+            try { v = (View)type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) }).Invoke(new object[] { context, null }); }
             catch (TargetInvocationException x) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(x.InnerException); throw; }
 
             if (A(e, "id") != null) v.Id = h.IdOf(A(e, "id"));
             v.Visibility = A(e, "visibility") switch { "gone" => ViewStates.Gone, "invisible" => ViewStates.Invisible, _ => ViewStates.Visible };
-            if (A(e, "enabled") == "false") v.Enabled = false;
-            if (v is Widget.TextView t && A(e, "text") != null) t.Text = h.Text(A(e, "text"));
-            if (v is Widget.CompoundButton c && A(e, "checked") == "true") c.Checked = true;
-            if (v is Widget.ImageView iv && (A(e, "src") ?? A(e, "srcCompat")) is string src) iv.SetImageResource(h.IdOf(src));
-            if (v is Google.Android.Material.Navigation.NavigationBarView nav && A(e, "menu") != null) nav.InflateMenu(h.IdOf(A(e, "menu")));
+            if (v is Widget.TextView t && A(e, "text") != null) t.Text = A(e, "text");
             if (v is ViewGroup g)
-                foreach (var child in e.Elements().Select(Build).Where(c => c != null)) g.AddView(child);
+                foreach (var child in e.Elements().Select(Build)) g.AddView(child);
             return v;
-        }
-
-        Type TypeFor(string tag, bool hasChildren)
-        {
-            if (!tag.Contains('.')) return widgets.TryGetValue(tag, out var w) ? w : char.IsUpper(tag[0]) ? (hasChildren ? typeof(ViewGroup) : typeof(View)) : null;
-            return DeviceHost.Current.AppType(tag)
-                ?? (widgets.TryGetValue(tag.Substring(tag.LastIndexOf('.') + 1), out var known) ? known : null)
-                ?? (tag.EndsWith("Layout") ? typeof(ViewGroup) : hasChildren ? typeof(ViewGroup) : typeof(View));
         }
 
         View BuildFragment(XElement e)
         {
             var h = DeviceHost.Current;
-            var type = h.AppType(A(e, "name") ?? A(e, "class")) ?? throw new InvalidOperationException("Unknown fragment " + (A(e, "name") ?? A(e, "class")));
-            var activity = (App.Activity)context;
-            var fragment = (App.Fragment)Activator.CreateInstance(type);
+            var fragment = (App.Fragment)Activator.CreateInstance(h.AppType(A(e, "name")));
             int id = h.IdOf(A(e, "id"));
-            activity.FragmentManager.Attach(fragment, A(e, "tag"), id);
+            ((App.Activity)context).FragmentManager.Attach(fragment, null, id);
             fragment.OnCreate(null);
-            var view = fragment.OnCreateView(this, null, null) ?? new View(context);
+            var view = fragment.OnCreateView(this, null, null);
             if (view.Id == -1) view.Id = id;
             return view;
         }

@@ -1,6 +1,6 @@
-// Stand-in for Android.Widget (text, buttons, images, lists and adapters, toasts, popups), Android.Text,
-// AndroidX Toolbar/ViewPager, Material's bottom navigation and tabs, and SkiaSharp.Views.Android.SKCanvasView
-// (painting with the real SkiaSharp onto a real SKSurface).
+// Stand-in for Android.Widget (text, buttons, images, lists and adapters, toasts, popups), Android.Text, AndroidX
+// Toolbar, Material's bottom navigation (ViewPager, ContextCompat and tabs: names only), and SkiaSharp.Views.Android
+// .SKCanvasView (painting with the real SkiaSharp onto a real SKSurface).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,17 +14,7 @@ using Android.Views;
 
 namespace Android.Text
 {
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
-        {
-            Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount;
-        }
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
+    public class TextChangedEventArgs : EventArgs { }
 }
 
 namespace Android.Widget
@@ -38,12 +28,9 @@ namespace Android.Widget
         public void Show() => DeviceHost.Current.ShowToast(text);
     }
 
-    public class TextView : View
+    public class TextView(Context context, IAttributeSet attrs) : View(context, attrs)
     {
         string text = "";
-        public TextView(Context context) : base(context) { }
-        public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
@@ -53,9 +40,8 @@ namespace Android.Widget
             get => text;
             set
             {
-                int before = text.Length;
                 text = value ?? "";
-                TextChanged?.Invoke(this, new TextChangedEventArgs(text, 0, before, text.Length));
+                TextChanged?.Invoke(this, new TextChangedEventArgs());
             }
         }
         public float TextSize { get; set; } = 14;
@@ -64,8 +50,8 @@ namespace Android.Widget
         public void SetTextColor(Color color) => TextColor = color;
     }
 
-    public class Button(Context context, IAttributeSet attrs) : TextView(context, attrs) { public Button(Context context) : this(context, null) { } }
-    public class EditText(Context context, IAttributeSet attrs) : TextView(context, attrs) { public EditText(Context context) : this(context, null) { } }
+    public class Button(Context context, IAttributeSet attrs) : TextView(context, attrs) { }
+    public class EditText(Context context, IAttributeSet attrs) : TextView(context, attrs) { }
 
     public class CompoundButton(Context context, IAttributeSet attrs) : Button(context, attrs)
     {
@@ -89,40 +75,31 @@ namespace Android.Widget
 
     public class RadioButton(Context context, IAttributeSet attrs) : CompoundButton(context, attrs)
     {
-        public RadioButton(Context context) : this(context, null) { }
         public override void Toggle() { if (!Checked) Checked = true; }
     }
 
     public class ImageView(Context context, IAttributeSet attrs) : View(context, attrs)
     {
-        public ImageView(Context context) : this(context, null) { }
         /// <summary>The drawable resource id shown (0: none).</summary>
         public int DrawableId { get; private set; }
         public void SetImageResource(int resId) => DrawableId = resId;
     }
 
-    public class ImageButton(Context context, IAttributeSet attrs) : ImageView(context, attrs) { public ImageButton(Context context) : this(context, null) { } }
+    public class ImageButton(Context context, IAttributeSet attrs) : ImageView(context, attrs) { }
 
-    public class ProgressBar(Context context, IAttributeSet attrs) : View(context, attrs)
-    {
-        public ProgressBar(Context context) : this(context, null) { }
-        public int Progress { get; set; }
-    }
+    public class ProgressBar(Context context, IAttributeSet attrs) : View(context, attrs) { public int Progress { get; set; } }
 
-    public class LinearLayout(Context context, IAttributeSet attrs) : ViewGroup(context, attrs) { public LinearLayout(Context context) : this(context, null) { } }
-    public class RelativeLayout(Context context, IAttributeSet attrs) : ViewGroup(context, attrs) { public RelativeLayout(Context context) : this(context, null) { } }
-    public class FrameLayout(Context context, IAttributeSet attrs) : ViewGroup(context, attrs) { public FrameLayout(Context context) : this(context, null) { } }
-    public class ScrollView(Context context, IAttributeSet attrs) : FrameLayout(context, attrs) { public ScrollView(Context context) : this(context, null) { } }
+    public class LinearLayout(Context context, IAttributeSet attrs) : ViewGroup(context, attrs) { }
+    public class FrameLayout(Context context, IAttributeSet attrs) : ViewGroup(context, attrs) { }
+    public class ScrollView(Context context, IAttributeSet attrs) : FrameLayout(context, attrs) { }
 
     public class RadioGroup(Context context, IAttributeSet attrs) : LinearLayout(context, attrs)
     {
-        public RadioGroup(Context context) : this(context, null) { }
         internal IEnumerable<RadioButton> Buttons => Children.OfType<RadioButton>();
     }
 
     public class DatePicker(Context context, IAttributeSet attrs) : FrameLayout(context, attrs)
     {
-        public DatePicker(Context context) : this(context, null) { }
         /// <summary>Bounds in milliseconds since the epoch, read in the device's time zone as Android does.</summary>
         public long MinDate { get; set; } = new DateTimeOffset(1900, 1, 1, 0, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds();
         public long MaxDate { get; set; } = new DateTimeOffset(2100, 12, 31, 0, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds();
@@ -138,8 +115,6 @@ namespace Android.Widget
     public interface IListAdapter
     {
         int Count { get; }
-        long GetItemId(int position);
-        Java.Lang.Object GetItem(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }
 
@@ -148,7 +123,6 @@ namespace Android.Widget
         internal event Action Changed;
         public abstract int Count { get; }
         public abstract long GetItemId(int position);
-        public virtual Java.Lang.Object GetItem(int position) => null;
         public abstract View GetView(int position, View convertView, ViewGroup parent);
         public void NotifyDataSetChanged() => Changed?.Invoke();
     }
@@ -160,40 +134,22 @@ namespace Android.Widget
 
     public class AdapterView(Context context, IAttributeSet attrs) : ViewGroup(context, attrs)
     {
-        public class ItemClickEventArgs(AdapterView parent, View view, int position, long id) : EventArgs
+        public class ItemClickEventArgs(int position) : EventArgs
         {
-            public AdapterView Parent { get; } = parent;
-            public View View { get; } = view;
             public int Position { get; } = position;
-            public long Id { get; } = id;
         }
 
-        public class ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : EventArgs
+        public class ItemLongClickEventArgs(bool handled, int position) : EventArgs
         {
             public bool Handled { get; set; } = handled;
-            public AdapterView Parent { get; } = parent;
-            public View View { get; } = view;
             public int Position { get; } = position;
-            public long Id { get; } = id;
         }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 
-        public bool PerformItemClick(View view, int position, long id)
-        {
-            if (ItemClick == null) return false;
-            ItemClick(this, new ItemClickEventArgs(this, view, position, id));
-            return true;
-        }
-
-        internal bool PerformItemLongClick(View view, int position, long id)
-        {
-            if (ItemLongClick == null) return false;
-            var e = new ItemLongClickEventArgs(true, this, view, position, id);
-            ItemLongClick(this, e);
-            return e.Handled;
-        }
+        internal void PerformItemClick(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
+        internal void PerformItemLongClick(int position) => ItemLongClick?.Invoke(this, new ItemLongClickEventArgs(true, position));
     }
 
     /// <summary>Shows Adapter.GetView for every row, laid out again on the looper after NotifyDataSetChanged;
@@ -205,7 +161,6 @@ namespace Android.Widget
         bool layoutPending;
 
         public ListView(Context context) : this(context, null) { }
-        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
 
         public IListAdapter Adapter
         {
@@ -219,7 +174,6 @@ namespace Android.Widget
             }
         }
 
-        int Count => adapter?.Count ?? 0;
         public int PointToPosition(int x, int y) => y >= 0 && y / RowHeight < ChildCount ? y / RowHeight : -1;
 
         void RequestLayout()
@@ -229,19 +183,11 @@ namespace Android.Widget
             Post(Layout);
         }
 
-        internal void Layout()
+        void Layout()
         {
             layoutPending = false;
             RemoveAllViews();
-            for (int i = 0; i < Count; i++)
-            {
-                var row = adapter.GetView(i, null, this);
-                row.Top = i * RowHeight;
-                row.Height = RowHeight;
-                row.Width = Resources.DisplayMetrics.WidthPixels;
-                AddView(row);
-            }
-            Height = ChildCount * RowHeight;
+            for (int i = 0; i < (adapter?.Count ?? 0); i++) AddView(adapter.GetView(i, null, this));
         }
     }
 
@@ -281,7 +227,7 @@ namespace AndroidX.AppCompat.Widget
 
 namespace AndroidX.ViewPager.Widget
 {
-    public class ViewPager(Context context, IAttributeSet attrs) : ViewGroup(context, attrs) { }
+    public class ViewPager { }
 }
 
 namespace AndroidX.Core.Content
@@ -291,7 +237,7 @@ namespace AndroidX.Core.Content
 
 namespace Google.Android.Material.Tabs
 {
-    public class TabLayout(Context context, IAttributeSet attrs) : global::Android.Widget.FrameLayout(context, attrs) { }
+    public class TabLayout { }
 }
 
 namespace Google.Android.Material.Navigation
@@ -355,7 +301,7 @@ namespace SkiaSharp.Views.Android
     }
 
     /// <summary>Invalidate paints on the looper through PaintSurface onto a real SKSurface of the view's size (the
-    /// display width by its height less 280 when the layout gives none); the last frame is kept.</summary>
+    /// display width by its height less 280); the last frame is kept.</summary>
     public class SKCanvasView : View
     {
         bool pending;
@@ -363,10 +309,9 @@ namespace SkiaSharp.Views.Android
         public SKCanvasView(Context context, IAttributeSet attrs) : base(context, attrs) { Invalidate(); }
 
         public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
-        public SKSize CanvasSize => new SKSize(W, H);
+        public SKSize CanvasSize => new SKSize(Info.Width, Info.Height);
         internal SKImage LastFrame { get; private set; }
-        int W => Width > 0 ? Width : Resources.DisplayMetrics.WidthPixels;
-        int H => Height > 0 ? Height : Resources.DisplayMetrics.HeightPixels - 280;
+        SKImageInfo Info => new SKImageInfo(Resources.DisplayMetrics.WidthPixels, Resources.DisplayMetrics.HeightPixels - 280);
 
         public override void Invalidate()
         {
@@ -378,13 +323,10 @@ namespace SkiaSharp.Views.Android
         internal void Paint()
         {
             pending = false;
-            var info = new SKImageInfo(W, H);
-            using var surface = SKSurface.Create(info);
-            OnPaintSurface(new SKPaintSurfaceEventArgs(surface, info));
+            using var surface = SKSurface.Create(Info);
+            PaintSurface?.Invoke(this, new SKPaintSurfaceEventArgs(surface, Info));
             LastFrame?.Dispose();
             LastFrame = surface.Snapshot();
         }
-
-        protected virtual void OnPaintSurface(SKPaintSurfaceEventArgs e) => PaintSurface?.Invoke(this, e);
     }
 }
