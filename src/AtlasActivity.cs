@@ -531,14 +531,16 @@ namespace Tides.Droid
 				oldHeight = currentAtlasImage.Height;
 			}
 
-			// Falls back to the sample when no atlas is chosen or the chosen one is no longer in
-			// the downloaded list. In that case refPortstreamFlow and the title are left
-			// unchanged.
+			// Falls back to the sample, titled as at a first open, when no atlas is chosen or the
+			// chosen one is no longer in the downloaded list.
 			if (atlasFilename is null || !AtlasFileHandler.DownloadedAtlasStringList.Contains(atlasFilename))
 			{
                 Stream atlasImage = assets.Open(sampleFileName);
 				currentAtlasImage = SKBitmap.Decode(atlasImage);
 				atlasImage.Close();
+				atlasFilename = null;
+				refPort = null;
+				SetTitle();
 			}
 			else
 			{
@@ -579,15 +581,15 @@ namespace Tides.Droid
 				atlasImage.Close();
 
 				SetTitle();
+			}
 
-				// Rebuilds the pan/zoom state only when both image dimensions change. It is
-				// skipped on the start call, because OnCreate builds tideAtlas itself after this
-				// returns. A new TideAtlas needs its touch handlers attached again.
-				if (currentAtlasImage.Width != oldWidth && currentAtlasImage.Height != oldHeight && !start)
-				{
-					tideAtlas = new TideAtlas(screenWidth, screenHeight, currentAtlasImage.Width, currentAtlasImage.Height);
-					SetAtlasViewEvents();
-				}
+			// Rebuilds the pan/zoom state only when both image dimensions change. It is
+			// skipped on the start call, because OnCreate builds tideAtlas itself after this
+			// returns. A new TideAtlas needs its touch handlers attached again.
+			if (currentAtlasImage.Width != oldWidth && currentAtlasImage.Height != oldHeight && !start)
+			{
+				tideAtlas = new TideAtlas(screenWidth, screenHeight, currentAtlasImage.Width, currentAtlasImage.Height);
+				SetAtlasViewEvents();
 			}
 		}
 
@@ -623,6 +625,7 @@ namespace Tides.Droid
 						timeRef = TimeUtils.ConvertDateTimeToTimestamp(currentDate);
 
                         TidalStreams.CalculateNeapSpringFraction(timeRef);
+						SetTimeRef(currentDate, false);
                         RepaintAllCanvases();
 						Toast.MakeText(this, AppResources.dateSet + DateTime.Now.ToString("dddd, dd MMM yyyy"), ToastLength.Short).Show();
 					}

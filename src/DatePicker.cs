@@ -24,8 +24,9 @@ namespace Tides.Droid
             // Opens on today, or on the nearer bound when today is outside them. Months count from 0.
             DateTime start = DateTime.Today < minDate ? minDate : DateTime.Today > maxDate ? maxDate : DateTime.Today;
             DatePickerDialog dialog = new DatePickerDialog(Activity, OnDateSet, start.Year, start.Month - 1, start.Day);
-            dialog.DatePicker.MinDate = (long)(minDate - new DateTime(1970, 1, 1)).TotalMilliseconds;
-            dialog.DatePicker.MaxDate = (long)(maxDate - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            // The bounds are local dates, as the picker reads them.
+            dialog.DatePicker.MinDate = new DateTimeOffset(minDate).ToUnixTimeMilliseconds();
+            dialog.DatePicker.MaxDate = new DateTimeOffset(maxDate).ToUnixTimeMilliseconds();
             return dialog;
         }
 

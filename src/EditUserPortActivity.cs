@@ -186,10 +186,11 @@ namespace Tides.Droid
                     // is skipped then.
                     if (!IsFinishing) { newFragment.Show(ft, "dialog"); }
                 }
-                // The item is disabled and the toast is shown even when the add failed because the
-                // list was full.
-                e.Item.SetEnabled(false);
-                Toast.MakeText(this, editPort.Name + " " + AppResources.addedToFavourites, ToastLength.Short).Show();
+                else
+                {
+                    e.Item.SetEnabled(false);
+                    Toast.MakeText(this, editPort.Name + " " + AppResources.addedToFavourites, ToastLength.Short).Show();
+                }
             }
         }
 
@@ -333,12 +334,12 @@ namespace Tides.Droid
         }
 
         /// <summary>
-        /// The request and result codes are ignored: whatever port is currently in
-        /// Ports.selectedPort is applied, even after the map was cancelled.
+        /// The port picked on the map (Result.Ok) is applied; leaving the map without a pick
+        /// keeps the reference as it was.
         /// </summary>
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (Ports.selectedPort != null) SetReferencePort(Ports.selectedPort.GetSID(), true);
+            if (resultCode == Result.Ok && Ports.selectedPort != null) SetReferencePort(Ports.selectedPort.GetSID(), true);
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ using Tides.Core.User;
 namespace Tides.Droid
 {
     /// <summary>
-    /// Picks a standard port for the caller: a tap puts it in Ports.selectedPort and the recents, then closes.
+    /// Picks a standard port for the caller: a tap puts it in Ports.selectedPort and the recents, then closes with Result.Ok.
     /// Opening it also records the device's last known position for the user port editor's GPS button.
     /// </summary>
     [Activity(Label = "Tides", MainLauncher = false, Theme = "@style/Dalnebex")]
@@ -54,6 +54,7 @@ namespace Tides.Droid
         {
             Ports.selectedPort = ports[e.Position];
             RecentPorts.AddRecent(ports[e.Position]);
+            SetResult(Result.Ok);
             Finish();
         }
 

@@ -178,8 +178,7 @@ namespace Tides.Droid
 
             // The draught changes in steps of 0.1, and repeated floating-point sums do not land on
             // exactly zero, so the check uses a small threshold rather than "> 0". Once the value
-            // is at or below it, minus is disabled and the draught cannot be stepped below zero
-            // from here.
+            // is at or below it, minus is disabled.
             if (Core.User.Preferences.Draught > 0.001)
             {
                 this.heightMinus.Enabled = true;
@@ -320,9 +319,8 @@ namespace Tides.Droid
 
         private void HeightMinusClick(object sender, EventArgs e)
         {
-            // Nothing here enforces a lower bound. Only the disabled minus button, set by
-            // UpdateStrings, keeps the value from going negative.
-            Tides.Core.User.Preferences.Draught -= 0.1;
+            // Never below zero: a draught under 0.1 steps to 0.
+            Tides.Core.User.Preferences.Draught = Math.Max(0, Tides.Core.User.Preferences.Draught - 0.1);
             UpdateStrings();
             SavePreferences();
         }

@@ -21,7 +21,8 @@ namespace Tides.Droid
 {
     /// <summary>
     /// The Tides tab: the favourite and the recent ports. A tap on a port adds its next high waters to the
-    /// notepad. The edit button turns deleting and dragging on or off in both lists together.
+    /// notepad and puts the port first in the recents. The edit button turns deleting and dragging on or off in
+    /// both lists together.
     /// </summary>
     [Activity(Label = "Tides", MainLauncher = false, Theme = "@style/Dalnebex")]
     public class TidesTabActivity : AppCompatActivity
@@ -158,6 +159,8 @@ namespace Tides.Droid
             }
             Notepad.AddNotepadItem(port.Name, AppResources.nextHighWaters + ": " + string.Join(", ", times));
             Toast.MakeText(this, port.Name + " " + AppResources.addedToNotepad, ToastLength.Short).Show();
+            RecentPorts.AddRecent(port);
+            SetUpLists();
         }
 
         public void LockOrientation()

@@ -42,11 +42,16 @@ namespace Tides.Tests
         }
 
         /// <summary>The hour from high water of the chart on screen: where the seeded chart's dark band sits, -6 at the top.</summary>
+        string Shot(string name)
+        {
+            string png = Path.Combine(Data, name + ".png");
+            Assert.True(Device.SavePng("atlasView", png));
+            return png;
+        }
+
         int ShownHour()
         {
-            string png = Path.Combine(Data, "shot.png");
-            Assert.True(Device.SavePng("atlasView", png));
-            using var shot = SKBitmap.Decode(png);
+            using var shot = SKBitmap.Decode(Shot("shot"));
             var rows = Enumerable.Range(0, shot.Height).Select(y => shot.GetPixel(shot.Width / 2, y)).ToList();
             int top = rows.FindIndex(c => c.Alpha > 0), bottom = rows.FindLastIndex(c => c.Alpha > 0);
             int band = rows.FindIndex(c => c.Alpha > 0 && c.Red < 100);
@@ -77,7 +82,9 @@ namespace Tides.Tests
                 Assert.Equal(13, Directory.GetFiles(Folder(atlas)).Length);
             Assert.Equal(new[] { "UK_ChannelEast", "UK_Thames" }, AtlasFileHandler.DownloadedAtlasStringList.OrderBy(s => s));
 
-            Run("back", "nav calendar", "dialog 2024", "date 2024-03-10", "nav menu", "row chartsList 0");
+            Run("back");
+            var sample = File.ReadAllBytes(Shot("sample"));
+            Run("nav calendar", "dialog 2024", "date 2024-03-10", "nav menu", "row chartsList 0");
             Assert.Equal(AtlasFileHandler.DownloadedAtlasStringList[0], AtlasFileHandler.GetCurrentAtlas()[0]);
             int hour = SubtitleHour();
             Assert.Equal(hour, ShownHour());
@@ -86,9 +93,21 @@ namespace Tides.Tests
             Assert.Equal(hour == 6 ? -6 : hour + 1, next);
             Assert.Equal(next, ShownHour());
 
+            // Today shows the chart, title and subtitle for now.
+            string today = DateTime.Now.ToString("ddd dd MMM yyyy");
+            Run("nav calendar", "dialog Today");
+            Assert.Contains($"topBarText TextView \"{today} at ", Run("screen"));
+            Assert.Equal(SubtitleHour(), ShownHour());
+
+            // The shown atlas deleted in the popup: the next hour shows the sample as a first open does.
+            string kept = AtlasFileHandler.DownloadedAtlasStringList[1];
+            Run("nav calendar", "dialog 2024", "date 2024-03-10", "nav menu", "tap downloadButton", "tap chartsList 0 deleteButton", "dialog positive", "tap downloadButton", "tap doneButton", "nav nextHour");
+            Assert.Contains("topBarText TextView \"Sample\"\n  secondLineText TextView\n", Run("screen"));
+            Assert.Equal(sample, File.ReadAllBytes(Shot("sample-again")));
+
             Run("tap downloadButton", "dialog 0", "tap editIcon", "nav buttonSelect", "nav buttonDelete");
             Assert.Equal(4, Regex.Matches(Run("screen"), "<ic_file_download_bla_24dp>").Count);
-            Assert.False(Directory.Exists(Folder("UK_ChannelEast")) || Directory.Exists(Folder("UK_Thames")));
+            Assert.False(Directory.Exists(Folder(kept)));
             Assert.Empty(AtlasFileHandler.DownloadedAtlas);
         }
 

@@ -110,13 +110,16 @@ namespace Tides.Tests
             Preferences.SavePreferences();
             MapUserInformation.currentGPSLocation = null;
             Accept();
-            Run("nav menu_tools", "row toolsList 2", "nav action_add_user_port");
+            Run("tap searchButton", "row portsList 8", "nav menu_tools", "row toolsList 2", "nav action_add_user_port");
             var screen = Device.Screen();
             Assert.Contains("EditUserPortNameTextField EditText \"Port 1\"", screen);
             Assert.Contains("saveButton Button \"Save\" (disabled)", screen);
             Run("tap AddHeightButton", "tap AddHeightButton", "tap SubtractHeightButton");
             Assert.Contains("EditUserPortHeightText TextView \"0.1 ft\"", Device.Screen());
 
+            // Leaving the map without a pick keeps the reference as it was (none), not the port searched before.
+            Run("tap SelectText", "back");
+            Assert.Contains("SelectText TextView \"Select\"", Device.Screen());
             Run("tap SelectText", "row portsList 6");
             Assert.Equal("Selected Saint-Malo", Device.Toasts.Last());
             screen = Device.Screen();
@@ -139,6 +142,8 @@ namespace Tides.Tests
                 Assert.Contains(field, kept);
         }
 
+        const string FavouriteDisabled = @"action_favourite ""Favourite""( \*)? \(disabled\)";
+
         [Fact]
         public void EditUserPort_FavouriteUntilFullAndBackAsksWhenUnsaved()
         {
@@ -151,11 +156,15 @@ namespace Tides.Tests
             int last = Config.MAX_FAVOURITES - 1;
             Run("nav menu_tools", "row toolsList 2", $"row UserPortsList {last}", "nav action_favourite");
             Assert.Equal($"P{last} added to favourites", Device.Toasts.Last());
+            Assert.Matches(FavouriteDisabled, Device.Screen());
             Assert.Contains(Ports.GetInstance().UserPorts[last].GetSID(), Kept("favourites.json"));
 
             Run("back", $"row UserPortsList {last + 1}", "nav action_favourite");
             Assert.Contains($"message \"The most favourites you can keep is {Config.MAX_FAVOURITES}\"", Device.Screen());
-            Run("dialog neutral", "tap AddHeightButton", "back");
+            Run("dialog neutral");
+            Assert.Equal(new[] { $"P{last} added to favourites" }, Device.Toasts);
+            Assert.DoesNotMatch(FavouriteDisabled, Device.Screen());
+            Run("tap AddHeightButton", "back");
             Assert.Contains("message \"Leave without saving?\"", Device.Screen());
             Run("dialog negative");
             Assert.Equal("EditUserPortActivity", Device.Top.GetType().Name);
@@ -169,9 +178,10 @@ namespace Tides.Tests
         {
             var alpha = NewPort("Alpha", "dover");
             FavouritePorts.AddFavourite(alpha, true);
-            RecentPorts.AddRecent(alpha);
             Accept();
             Assert.Equal(new[] { "\"Alpha\" | \"Dover\" | <rightArrow>" }, Rows("favouritesList"));
+            Assert.Empty(Rows("recentsList"));
+            Run("row favouritesList 0");
             Assert.Equal(new[] { "\"Alpha\" | \"Dover\"" }, Rows("recentsList"));
 
             Run("tap searchButton");

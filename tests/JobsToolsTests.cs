@@ -107,18 +107,21 @@ namespace Tides.Tests
         {
             OpenTool(3);
             Assert.EndsWith("(disabled)", Line(Device.Screen(), "heightMinusPrefsLayout"));
-            Run("tap heightPlusPrefsLayout", "tap heightPlusPrefsLayout", "tap heightPlusPrefsLayout");
+            Run(Enumerable.Repeat("tap heightPlusPrefsLayout", 5).ToArray());
             Assert.Equal("heightMinusPrefsLayout Button \"-\"", Line(Device.Screen(), "heightMinusPrefsLayout"));
 
             Run("tap rb_ft", "tap rb_ft");
-            Assert.Equal(0.3 * 3.28084, Preferences.Draught, 9);
-            Assert.Contains("draughtPrefsLayout TextView \"1.0 ft\"", Device.Screen());
-            Run("tap rb_m");
-            Assert.Equal(0.3 * 3.28084 * 0.3048, Preferences.Draught, 9);
-            Run("tap heightMinusPrefsLayout", "tap heightMinusPrefsLayout", "tap heightMinusPrefsLayout");
+            Assert.Equal(0.5 * 3.28084, Preferences.Draught, 9);
+            Assert.Contains("draughtPrefsLayout TextView \"1.6 ft\"", Device.Screen());
+            Run("tap heightPlusPrefsLayout", "tap heightPlusPrefsLayout", "tap rb_m");
+            Assert.Equal((0.5 * 3.28084 + 0.2) * 0.3048, Preferences.Draught, 9);
+            Assert.Contains("draughtPrefsLayout TextView \"0.6 m\"", Device.Screen());
+            // 0.561 m: the sixth minus steps from 0.061 to 0, not below.
+            Run(Enumerable.Repeat("tap heightMinusPrefsLayout", 6).ToArray());
             string screen = Device.Screen();
             Assert.Contains("string_draught TextView \"0.0 m\"", screen);
             Assert.EndsWith("(disabled)", Line(screen, "heightMinusPrefsLayout"));
+            Assert.Equal(0, Preferences.Draught);
         }
 
         [Fact]

@@ -12,7 +12,7 @@ using Android.Views;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0 }
+    public enum Result { Canceled = 0, Ok = -1 }
     public enum DialogFragmentStyle { Normal = 0 }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -39,6 +39,7 @@ namespace Android.App
         internal readonly List<object> Windows = new();
         internal Activity Caller;
         internal int RequestCode = -1;
+        internal Result ResultCode = Result.Canceled;
         internal View ContentView;
 
         public Activity() { FragmentManager = new FragmentManager(this); }
@@ -63,6 +64,7 @@ namespace Android.App
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 
         public void StartActivityForResult(Intent intent, int requestCode) => DeviceHost.Current.StartActivity(intent, this, requestCode);
+        public void SetResult(Result resultCode) => ResultCode = resultCode;
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
         public void RunOnUiThread(Action action) => DeviceHost.Current.Looper.RunOnUiThread(action);
 

@@ -216,7 +216,7 @@ namespace Android.Device
             if (!stack.Remove(a)) return;
             a.Windows.Clear();
             a.OnDestroy();
-            if (a.RequestCode >= 0 && stack.Contains(a.Caller)) a.Caller.OnActivityResult(a.RequestCode, Result.Canceled, null);
+            if (a.RequestCode >= 0 && stack.Contains(a.Caller)) a.Caller.OnActivityResult(a.RequestCode, a.ResultCode, null);
             if (wasTop && Top != null) Top.OnResume();
         }
 
