@@ -6,7 +6,7 @@ namespace Tides.Core
     }
 
     /// <summary>
-    /// Platform file access, set by the app where it needs one.
+    /// Platform file access: the type of AtlasActivity.FileIO, which nothing sets.
     /// </summary>
     public interface IFileIO
     {

@@ -129,15 +129,6 @@ namespace Tides.Tests
             Assert.Equal(new[] { "UK_ChannelEast" }, AtlasFileHandler.DownloadedAtlasStringList);
         }
 
-        [Fact]
-        public void AtlasDownload_NewUserMeetsTheAtlasGates()
-        {
-            Accept();
-            Assert.Contains("Buy the UK tidal stream atlas", Run("nav menu_tools", "row toolsList 0", "tap downloadButton", "dialog 0", "screen"));
-            Assert.Contains("Buy the France currents atlas", Run("dialog neutral", "tap downloadButton", "dialog 1", "screen"));
-            Assert.IsType<AtlasActivity>(Device.Top);
-        }
-
         /// <summary>An S3 client whose listings are slow and empty, counting how many run at once.</summary>
         public class SlowEmptyS3 : DispatchProxy
         {

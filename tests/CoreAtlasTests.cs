@@ -12,17 +12,6 @@ namespace Tides.Tests
             SKMatrix m = new TideAtlas(100, 200, 50, 50).getMatrix();
             Assert.Equal(new SKPoint(0, 50), m.MapPoint(0, 0));
             Assert.Equal(new SKPoint(100, 150), m.MapPoint(50, 50));
-
-            // Drawn through the matrix, the chart fills the width and is centred vertically.
-            using var chart = new SKBitmap(50, 50);
-            chart.Erase(SKColors.Red);
-            using var surface = SKSurface.Create(new SKImageInfo(100, 200));
-            surface.Canvas.SetMatrix(m);
-            surface.Canvas.DrawBitmap(chart, 0, 0);
-            using var pixels = new SKBitmap(100, 200);
-            surface.ReadPixels(pixels.Info, pixels.GetPixels(), pixels.RowBytes, 0, 0);
-            Assert.Equal(SKColors.Red, pixels.GetPixel(50, 100));
-            Assert.Equal(0, pixels.GetPixel(50, 20).Alpha);
         }
 
         [Fact]

@@ -93,9 +93,8 @@ namespace Tides.Core.TidePrediction
 
         /// <summary>
         /// The flow at the station for unixTime: its hour from the nearest high water at the
-        /// reference port, and the rate between neaps and springs. snapToHour moves timeRef to
-        /// that whole hour from high water. A station with no reference port gives HW and no
-        /// rate.
+        /// reference port, and the rate between neaps and springs. A station with no reference
+        /// port gives HW and no rate.
         /// </summary>
         public static TideStream FlowForStream(TidalStreamPoint point, long unixTime, bool snapToHour)
         {
@@ -107,8 +106,6 @@ namespace Tides.Core.TidePrediction
                 long nearest = known + (long)Math.Round((unixTime - known) / (double)HighWaterPeriod) * HighWaterPeriod;
                 stream.refOffsetHours = (int)Math.Round((unixTime - nearest) / 3600.0, MidpointRounding.AwayFromZero);
                 stream.portName = port.Name;
-                if (snapToHour)
-                    stream.timeRef = nearest + stream.refOffsetHours * 3600;
             }
             int hour = stream.refOffsetHours + 6;
             CalculateNeapSpringFraction(stream.timeRef);

@@ -68,11 +68,11 @@ namespace Tides.Core.User
 
         public static string GetSpeedString() => Speed == SPEED.KMH ? "km/h" : Speed == SPEED.MILES ? "mph" : "Knots";
 
-        public static string GetTimeZoneString() => TimeZone == TIMEZONE.LOCAL ? "Local time" : "UT/GMT";
+        public static string GetTimeZoneString() => TimeZone == TIMEZONE.LOCAL ? "Local time" : Resources.AppResources.utgmt;
 
         public static string GetTimeString() => Time == TIME.TWENTYFOUR ? "24 hour" : "12 hour (AM/PM)";
 
-        public static string GetMaxDepthString() => MaxDepth ? "On" : "Off";
+        public static string GetMaxDepthString() => MaxDepth ? Resources.AppResources.ON : Resources.AppResources.OFF;
 
         public static string GetDraughtString() => DepthValueString((float)Draught);
 

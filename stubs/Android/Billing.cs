@@ -53,27 +53,16 @@ namespace Plugin.InAppBilling
         public string CurrencyCode { get; set; }
     }
 
-    public interface IInAppBilling
+    public class CrossInAppBilling
     {
-        Task<bool> ConnectAsync(bool enablePendingPurchases = true);
-        Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds);
-        Task DisconnectAsync();
-    }
-
-    public static class CrossInAppBilling
-    {
-        class Store : IInAppBilling
-        {
-            public Task<bool> ConnectAsync(bool enablePendingPurchases = true) => Task.FromResult(true);
-            public Task DisconnectAsync() => Task.CompletedTask;
-            public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds) =>
-                Task.FromResult<IEnumerable<InAppBillingProduct>>(productIds.Where(BillingStore.Catalogue.ContainsKey).Select(id => new InAppBillingProduct
-                {
-                    ProductId = id, LocalizedPrice = BillingStore.Catalogue[id].Price, CurrencyCode = BillingStore.Catalogue[id].Currency
-                }).ToList());
-        }
-
-        public static IInAppBilling Current { get; } = new Store();
+        public static CrossInAppBilling Current { get; } = new CrossInAppBilling();
+        public Task<bool> ConnectAsync(bool enablePendingPurchases = true) => Task.FromResult(true);
+        public Task DisconnectAsync() => Task.CompletedTask;
+        public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds) =>
+            Task.FromResult<IEnumerable<InAppBillingProduct>>(productIds.Where(BillingStore.Catalogue.ContainsKey).Select(id => new InAppBillingProduct
+            {
+                ProductId = id, LocalizedPrice = BillingStore.Catalogue[id].Price, CurrencyCode = BillingStore.Catalogue[id].Currency
+            }).ToList());
     }
 }
 

@@ -1,6 +1,6 @@
 // Stand-in for the phone itself: boots a device on a data folder, keeps the main looper (one UI thread), the
 // activity stack and the windows on top of it, reads the app's resources, and runs the start's commands
-// (see DESIGN.md) as a person's taps would.
+// (the README's command list) as a person's taps would.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -278,7 +278,7 @@ namespace Android.Device
             return Exec(TimeLimit, () => StartActivity(new Intent { Component = main }, null, -1));
         }
 
-        /// <summary>One command of the start (DESIGN.md): screen, tap, row, hold, drag, nav, type, dialog, date, touch,
+        /// <summary>One command of the start (the README's list): screen, tap, row, hold, drag, nav, type, dialog, date, touch,
         /// shot, back, rotate, wait (the start itself reads quit).</summary>
         public string Run(string command)
         {

@@ -7,6 +7,7 @@ using Android.OS;
 
 namespace Java.Lang
 {
+    /// <summary>IDisposable as on Android: DraggableListAdapter disposes an AlertDialog.Builder with using.</summary>
     public class Object : IDisposable
     {
         public void Dispose() { }
@@ -75,19 +76,10 @@ namespace SkiaSharp.Extended.Svg { public class SKSvg { } }
 
 namespace Plugin.CurrentActivity
 {
-    public interface ICurrentActivity
+    public class CrossCurrentActivity
     {
-        void Init(Activity activity, Bundle bundle);
-    }
-
-    public static class CrossCurrentActivity
-    {
-        class Current_ : ICurrentActivity
-        {
-            public Activity Activity { get; private set; }
-            public void Init(Activity activity, Bundle bundle) { Activity = activity; }
-        }
-        public static ICurrentActivity Current { get; } = new Current_();
+        public static CrossCurrentActivity Current { get; } = new CrossCurrentActivity();
+        public void Init(Activity activity, Bundle bundle) { }
     }
 }
 
@@ -98,22 +90,12 @@ namespace Plugin.DeviceInfo.Abstractions
 
 namespace Plugin.DeviceInfo
 {
-    public interface IDeviceInfo
+    public class CrossDeviceInfo
     {
-        string Model { get; }
-        string Version { get; }
-        Abstractions.Platform Platform { get; }
-    }
-
-    public static class CrossDeviceInfo
-    {
-        class Current_ : IDeviceInfo
-        {
-            public string Model => Android.Device.DeviceHost.Model;
-            public string Version => Android.Device.DeviceHost.OsVersion;
-            public Abstractions.Platform Platform => Abstractions.Platform.Android;
-        }
-        public static IDeviceInfo Current { get; } = new Current_();
+        public static CrossDeviceInfo Current { get; } = new CrossDeviceInfo();
+        public string Model => Android.Device.DeviceHost.Model;
+        public string Version => Android.Device.DeviceHost.OsVersion;
+        public Abstractions.Platform Platform => Abstractions.Platform.Android;
     }
 }
 
@@ -122,7 +104,6 @@ namespace Xamarin.Essentials
     // Only this class is stood in; the real Xamarin.Essentials package serves the rest (e.g. Location).
     public static class Platform
     {
-        static Activity activity;
-        public static void Init(Activity activity, Bundle bundle) { Platform.activity = activity; }
+        public static void Init(Activity activity, Bundle bundle) { }
     }
 }

@@ -19,7 +19,7 @@ namespace Android.Text
 
 namespace Android.Widget
 {
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Short = 0 }
 
     public class Toast : Java.Lang.Object
     {
@@ -159,8 +159,6 @@ namespace Android.Widget
         public const int RowHeight = 100;
         IListAdapter adapter;
         bool layoutPending;
-
-        public ListView(Context context) : this(context, null) { }
 
         public IListAdapter Adapter
         {

@@ -1,6 +1,7 @@
 // The start (stand-in for launching the app on a phone): `dotnet run --project stubs/Device -- DATA_FOLDER` boots the
-// stand-in device on DATA_FOLDER, launches the app, then runs one command per line of standard input (DESIGN.md)
-// and prints what happened, until `quit` or the end of input. The app's own log lines go to standard error.
+// stand-in device on DATA_FOLDER, launches the app, then runs one command per line of standard input (the README's
+// command list) and prints what happened, until `quit` or the end of input. The app's own log lines go to standard
+// error.
 using System;
 using Android.Device;
 
