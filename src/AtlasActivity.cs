@@ -540,7 +540,6 @@ namespace Tides.Droid
 				atlasImage.Close();
 				atlasFilename = null;
 				refPort = null;
-				SetTitle();
 			}
 			else
 			{
@@ -579,9 +578,9 @@ namespace Tides.Droid
 
 				currentAtlasImage = SKBitmap.Decode(atlasImage);
 				atlasImage.Close();
-
-				SetTitle();
 			}
+
+			SetTitle();
 
 			// Rebuilds the pan/zoom state only when both image dimensions change. It is
 			// skipped on the start call, because OnCreate builds tideAtlas itself after this
