@@ -48,6 +48,7 @@ namespace Tides.Droid
         {
             runningPercentage = 0;
             percentDone = 0;
+            previousProgress = 0;
             index = idx;
 
 
@@ -73,6 +74,14 @@ namespace Tides.Droid
                 // find all objects inside a given object/folder
                 // in this case we want to download all files inside the filename folder
                 ListObjectsResponse s3Objects = await s3Client.ListObjectsAsync(loRequest);
+                // a long listing comes in pages: each next page starts after the last key of the page before
+                ListObjectsResponse page = s3Objects;
+                while (page.IsTruncated)
+                {
+                    loRequest.Marker = page.S3Objects[page.S3Objects.Count - 1].Key;
+                    page = await s3Client.ListObjectsAsync(loRequest);
+                    s3Objects.S3Objects.AddRange(page.S3Objects);
+                }
                 ct.ThrowIfCancellationRequested();
 
                 try

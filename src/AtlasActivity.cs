@@ -536,6 +536,7 @@ namespace Tides.Droid
 			if (atlasFilename is null || !AtlasFileHandler.DownloadedAtlasStringList.Contains(atlasFilename))
 			{
                 Stream atlasImage = assets.Open(sampleFileName);
+				currentAtlasImage?.Dispose();
 				currentAtlasImage = SKBitmap.Decode(atlasImage);
 				atlasImage.Close();
 				atlasFilename = null;
@@ -576,16 +577,17 @@ namespace Tides.Droid
 					atlasImage = assets.Open(sampleFileName);
 				}
 
+				currentAtlasImage?.Dispose();
 				currentAtlasImage = SKBitmap.Decode(atlasImage);
 				atlasImage.Close();
 			}
 
 			SetTitle();
 
-			// Rebuilds the pan/zoom state only when both image dimensions change. It is
+			// Rebuilds the pan/zoom state when either image dimension changes. It is
 			// skipped on the start call, because OnCreate builds tideAtlas itself after this
 			// returns. A new TideAtlas needs its touch handlers attached again.
-			if (currentAtlasImage.Width != oldWidth && currentAtlasImage.Height != oldHeight && !start)
+			if ((currentAtlasImage.Width != oldWidth || currentAtlasImage.Height != oldHeight) && !start)
 			{
 				tideAtlas = new TideAtlas(screenWidth, screenHeight, currentAtlasImage.Width, currentAtlasImage.Height);
 				SetAtlasViewEvents();

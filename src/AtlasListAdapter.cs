@@ -69,8 +69,9 @@ namespace Tides.Droid
             var item = items[position];
             view = convertView;
             // A recycled view is reused only if it carries a holder under this position's tag key.
-            // Otherwise a fresh row is inflated.
-            if (view != null)
+            // Otherwise, and always for positions without a key of their own, a fresh row is
+            // inflated.
+            if (view != null && ReturnCellId(position) != -1)
             {
                 holder = view.GetTag(ReturnCellId(position)) as AtlasListAdapterViewHolder;
 
@@ -91,8 +92,9 @@ namespace Tides.Droid
                 holder.DownloadProgressPercentage = view.FindViewById<TextView>(Resource.Id.atlasItem_downloadProgressPercentage);
 
                 // This handler captures the position and item of the row when the row is created.
-                // It marks the tapped row together with every other selected row as downloading,
-                // then starts a single download run for all of them.
+                // On a row neither downloading nor downloaded, it marks the tapped row together
+                // with every other selected row as downloading, then starts a single download run
+                // for all of them.
                 holder.DownloadItem.Click += (sender, e) => {
                     if (!downloadingItems[position] && !item.downloaded){
                         if (editMode)
@@ -100,17 +102,38 @@ namespace Tides.Droid
                             selectDownloadedAll = false;
                             SetUpSelected();
                         }
-                    }
-                    selectedItems[position] = true;
-                    for (int i = 0; i < selectedItems.Count; i++)
-                    {
-                        if (selectedItems[i])
+                        selectedItems[position] = true;
+                        for (int i = 0; i < selectedItems.Count; i++)
                         {
-                            downloadingItems[i] = true;
+                            if (selectedItems[i])
+                            {
+                                downloadingItems[i] = true;
+                            }
+                        }
+                        InitiateDownload();
+                        NotifyDataSetChanged();
+                    }
+                };
+
+                // Attached once, when the row is made, so one tap toggles the selection once.
+                holder.CheckBox.Click += (sender, e) => {
+                    selectedItems[position] = !selectedItems[position];
+                    if (selectedItems[position])
+                    {
+                        if (!item.downloaded)
+                        {
+                            holder.CheckBox.SetImageResource(Resource.Drawable.check_grey600_24dp);
+                        }
+                        else
+                        {
+                            holder.CheckBox.SetImageResource(Resource.Drawable.checkbox_marked_grey600_24dp);
                         }
                     }
-                    InitiateDownload();
-                    NotifyDataSetChanged();
+                    else
+                    {
+                        holder.CheckBox.SetImageResource(Resource.Drawable.checkbox_blank_grey600_24dp);
+                    }
+                    this.NotifyDataSetChanged();
                 };
 
                 view.SetTag(ReturnCellId(position), holder);
@@ -185,25 +208,6 @@ namespace Tides.Droid
                 }
             }
 
-            holder.CheckBox.Click += (sender, e) => {
-                selectedItems[position] = !selectedItems[position];
-                if (selectedItems[position])
-                {
-                    if (!item.downloaded)
-                    {
-                        holder.CheckBox.SetImageResource(Resource.Drawable.check_grey600_24dp);
-                    }
-                    else
-                    {
-                        holder.CheckBox.SetImageResource(Resource.Drawable.checkbox_marked_grey600_24dp);
-                    }
-                }
-                else
-                {
-                    holder.CheckBox.SetImageResource(Resource.Drawable.checkbox_blank_grey600_24dp);
-                }
-                this.NotifyDataSetChanged();
-            };
             return view;
         }
 
@@ -258,7 +262,6 @@ namespace Tides.Droid
         /// only if every download reported success.
         /// </summary>
         public async Task<bool> DownloadAtlasAsync() {
-            noDownloaded = 0;
             cts = new CancellationTokenSource();
             var results = new List<bool>();
 
@@ -270,6 +273,7 @@ namespace Tides.Droid
                 // atlasListSub holds the current group. DownloadAtlas reads it to decide when to
                 // refresh the list.
                 atlasListSub = atlasList.Keys.ToList().GetRange(i, Math.Min(10, atlasList.Count - i));
+                noDownloaded = 0;
 
                 // Creating query to create tasks list to download
                 var downloadTasksQuery = from index in atlasListSub select DownloadAtlas(index);
@@ -286,7 +290,7 @@ namespace Tides.Droid
                     // Remove that task from the pending tasks list and save result in List variable                
                     results.Add(firstFinishedTask.Result);
                     downloadTasks.Remove(firstFinishedTask);
-                    // noDownloaded keeps counting across groups and is not reset for each group.
+                    // noDownloaded counts the completions of the current group.
                     noDownloaded++;
                 }
             }
@@ -316,9 +320,9 @@ namespace Tides.Droid
             }
 
             String downloadDir = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "atlas_highRes", items[index].filename);
-            // The atlas counts as downloaded only when its folder holds at least 13 files.
-            // GetFiles throws if the folder does not exist.
-            int fileCount = System.IO.Directory.GetFiles(downloadDir).Length;
+            // The atlas counts as downloaded only when its folder holds at least 13 files. A run
+            // that failed or was cancelled before the folder was made counts none.
+            int fileCount = System.IO.Directory.Exists(downloadDir) ? System.IO.Directory.GetFiles(downloadDir).Length : 0;
             if (fileCount >= 13) {
                 if (UKAtlas)
                 {
@@ -353,8 +357,8 @@ namespace Tides.Droid
                     try
                     {
                         AWSS3Utils downloadInstance = new AWSS3Utils();
-                        await downloadInstance.GetObject(items[i].filename, cts.Token, -1);
                         downloadInstance.NotifyAtlasListAdapter += (sender, e) => HandleDownloadNotification(sender, e);
+                        await downloadInstance.GetObject(items[i].filename, cts.Token, -1);
                     } catch (System.Net.WebException ex){
                         throw ex;
                     } catch (Exception ex) {

@@ -51,9 +51,7 @@ namespace Tides.Droid
                     {
                         TouchEventPinch[] touches = new TouchEventPinch[1];
                         touches[0] = new TouchEventPinch(e.Event.GetX(0), e.Event.GetY(0), e.Event.GetX(1), e.Event.GetY(1));
-                        // The pinch events are invoked without a null check, so a touch with two
-                        // fingers throws if nobody has subscribed.
-                        OnTouchPinchDown(touches);
+                        OnTouchPinchDown?.Invoke(touches);
                     }
                     else
                     {
@@ -82,7 +80,7 @@ namespace Tides.Droid
                     {
                         TouchEventPinch[] touches = new TouchEventPinch[1];
                         touches[0] = new TouchEventPinch(e.Event.GetX(0), e.Event.GetY(0), e.Event.GetX(1), e.Event.GetY(1));
-                        OnTouchPinchMove(touches);
+                        OnTouchPinchMove?.Invoke(touches);
                     }
                     else
                     {

@@ -41,7 +41,7 @@ namespace Tides.Tests
             Assert.IsType<AtlasDownloadActivity>(Device.Top);
         }
 
-        /// <summary>The hour from high water of the chart on screen: where the seeded chart's dark band sits, -6 at the top.</summary>
+        /// <summary>Saves the atlas view as NAME.png in the data folder.</summary>
         string Shot(string name)
         {
             string png = Path.Combine(Data, name + ".png");
@@ -49,6 +49,7 @@ namespace Tides.Tests
             return png;
         }
 
+        /// <summary>The hour from high water of the chart on screen: where the seeded chart's dark band sits, -6 at the top.</summary>
         int ShownHour()
         {
             using var shot = SKBitmap.Decode(Shot("shot"));
@@ -70,7 +71,8 @@ namespace Tides.Tests
         public void AtlasDownload_TwoUKAtlasesThenTheChartStepsByTheHourThenDelete()
         {
             OpenUKDownloads("licencetideatlas", "licence2024");
-            Run("tap AtlasListView 3 checkboxForAtlas");
+            // A checkbox tapped twice is clear again, however often its row was drawn.
+            Run("tap AtlasListView 2 checkboxForAtlas", "tap AtlasListView 2 checkboxForAtlas", "tap AtlasListView 3 checkboxForAtlas");
             Device.TimeLimit = 0;
             string during = Run("tap AtlasListView 0 atlasItem_download", "screen");
             Device.TimeLimit = 20;
@@ -80,6 +82,10 @@ namespace Tides.Tests
             Assert.Equal(2, Regex.Matches(after, "<ic_delete_grey600_24dp>").Count);
             foreach (var atlas in new[] { "UK_ChannelEast", "UK_Thames" })
                 Assert.Equal(13, Directory.GetFiles(Folder(atlas)).Length);
+            Assert.Equal(new[] { "UK_ChannelEast", "UK_Thames" }, AtlasFileHandler.DownloadedAtlasStringList.OrderBy(s => s));
+
+            // The delete icon of a downloaded row starts no download.
+            Assert.Equal(2, Regex.Matches(Run("tap AtlasListView 0 atlasItem_download", "screen"), "<ic_delete_grey600_24dp>").Count);
             Assert.Equal(new[] { "UK_ChannelEast", "UK_Thames" }, AtlasFileHandler.DownloadedAtlasStringList.OrderBy(s => s));
 
             Run("back");
@@ -149,10 +155,9 @@ namespace Tides.Tests
         }
 
         [Fact]
-        public async Task AtlasDownload_RunsInBatchesOfTen()
+        public async Task AtlasDownload_RunsInBatchesOfTen_AndAFailedOrCancelledAtlasEndsOnlyItself()
         {
             var atlases = Enumerable.Range(0, 23).Select(i => new AtlasFileHandler.AtlasObject { filename = "B" + i }).ToList();
-            atlases.ForEach(a => Directory.CreateDirectory(Folder(a.filename)));
             var adapter = new AtlasListAdapter(new Android.App.Activity(), atlases) { selectAvalibleAll = true };
             adapter.SetUpSelected();
             adapter.SetUpDownloading();
@@ -161,6 +166,12 @@ namespace Tides.Tests
             Assert.False(await adapter.DownloadAtlasAsync());
             Assert.Equal(23, SlowEmptyS3.Calls);
             Assert.Equal(10, SlowEmptyS3.Most);
+
+            // Cancelled before any atlas folder exists: the run ends as cancelled, not failed.
+            adapter.SetUpSelected();
+            var run = adapter.DownloadAtlasAsync();
+            adapter.cts.Cancel();
+            Assert.True(await run);
         }
 
         public override void Dispose()

@@ -152,8 +152,9 @@ namespace Android.Widget
         internal void PerformItemLongClick(int position) => ItemLongClick?.Invoke(this, new ItemLongClickEventArgs(true, position));
     }
 
-    /// <summary>Shows Adapter.GetView for every row, laid out again on the looper after NotifyDataSetChanged;
-    /// rows are RowHeight pixels high, so PointToPosition and GetChildAt(position) agree.</summary>
+    /// <summary>Shows Adapter.GetView for every row, laid out again on the looper after NotifyDataSetChanged, when
+    /// each row gets its old view back as convertView (a new adapter starts with none); rows are RowHeight pixels
+    /// high, so PointToPosition and GetChildAt(position) agree.</summary>
     public class ListView(Context context, IAttributeSet attrs) : AdapterView(context, attrs)
     {
         public const int RowHeight = 100;
@@ -166,6 +167,7 @@ namespace Android.Widget
             set
             {
                 if (adapter is BaseAdapter old) old.Changed -= RequestLayout;
+                RemoveAllViews();
                 adapter = value;
                 if (value is BaseAdapter b) b.Changed += RequestLayout;
                 RequestLayout();
@@ -184,8 +186,9 @@ namespace Android.Widget
         void Layout()
         {
             layoutPending = false;
+            var old = Enumerable.Range(0, ChildCount).Select(GetChildAt).ToList();
             RemoveAllViews();
-            for (int i = 0; i < (adapter?.Count ?? 0); i++) AddView(adapter.GetView(i, null, this));
+            for (int i = 0; i < (adapter?.Count ?? 0); i++) AddView(adapter.GetView(i, i < old.Count ? old[i] : null, this));
         }
     }
 
