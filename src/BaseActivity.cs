@@ -18,7 +18,7 @@ namespace Tides.Droid
 {
     public class BaseActivity : AppCompatActivity
 	{
-		static AndroidX.AppCompat.App.AlertDialog.Builder alertBuilder = null;
+		AndroidX.AppCompat.App.AlertDialog.Builder alertBuilder = null;
 		protected SaneInAppBillingHandler.SaneInAppBillingHandler billingHandler;
 		protected ListView extentionsList;
 		public virtual async System.Threading.Tasks.Task SharedExampleMethod()

@@ -73,7 +73,7 @@ namespace Tides.Tests
             Notepad.AddNotepadItem("B", "a\nb");
             Accept();
             Run("nav menu_tools", "row toolsList 1");
-            Assert.Equal(new[] { "\"A\" | \"a\\nb\" | (background #f7f7f7)", "\"B\" | \"a\" | (background #f7f7f7)" }, Rows("list"));
+            Assert.Equal(new[] { "\"A\" | \"a\\nb\" | (background #f7f7f7)", "\"B\" | \"a\\nb\" | (background #f7f7f7)" }, Rows("list"));
             Run("tap titleLayoutImage", "drag list 0 1");
             Assert.StartsWith("\"B\"", Rows("list")[0]);
             Run("tap list 0 deleteButton");

@@ -96,11 +96,10 @@ namespace Tides.Droid.Adapters
                     }
                     else
                     {
-                        // Outside full-screen mode the subheading is trimmed to its first line.
-                        // Only if it has more than two lines is the second line shown as well; for
-                        // example, "a\nb\nc" shows "a\nb", while "a\nb" shows just "a".
+                        // Outside full-screen mode the subheading is trimmed to its first two lines;
+                        // for example, "a\nb\nc" and "a\nb" both show "a\nb".
                         string[] temp = item.subheading.Split(new string[] { "\n" }, System.StringSplitOptions.None);
-                        view.FindViewById<TextView>(Resource.Id.bottom_text_view).Text = temp.Length > 2 ? temp[0] + "\n" + temp[1] : temp[0];
+                        view.FindViewById<TextView>(Resource.Id.bottom_text_view).Text = temp.Length > 1 ? temp[0] + "\n" + temp[1] : temp[0];
                     }
                 }
 
