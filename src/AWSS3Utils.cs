@@ -100,8 +100,8 @@ namespace Tides.Droid
 
                 ct.ThrowIfCancellationRequested();
                 string deviceDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-                string devicedeviceAtlashighResDir = Path.Combine(deviceDir, "atlas_highRes/");
-                string countryDir = Path.Combine(devicedeviceAtlashighResDir, filename + "/");
+                string deviceAtlasHighResDir = Path.Combine(deviceDir, "atlas_highRes/");
+                string countryDir = Path.Combine(deviceAtlasHighResDir, filename + "/");
 
                 var fileTransferUtility = new TransferUtility(s3Client);
 

@@ -75,12 +75,12 @@ namespace Tides.Droid
                     if (savedInstanceState.ContainsKey("selectedKeys") && savedInstanceState.ContainsKey("selectedValues"))
                     {
                         int[] selectedKeys = savedInstanceState.GetIntArray("selectedKeys");
-                        bool[] selctedValues = savedInstanceState.GetBooleanArray("selectedValues");
+                        bool[] selectedValues = savedInstanceState.GetBooleanArray("selectedValues");
 
                         adapter.selectedItems = new Dictionary<int, bool>();
                         for (int i = 0; i < savedInstanceState.GetIntArray("selectedKeys").Length; i++)
                         {
-                            adapter.selectedItems.Add(selectedKeys[i], selctedValues[i]);
+                            adapter.selectedItems.Add(selectedKeys[i], selectedValues[i]);
                         }
                     }
 
@@ -312,12 +312,12 @@ namespace Tides.Droid
                 }
                 ft.AddToBackStack(null);
 
-                TidesAlertDialogFragment builder1 = TidesAlertDialogFragment.NewInstance(null);
+                TidesAlertDialogFragment newFragment = TidesAlertDialogFragment.NewInstance(null);
                 // Showing a fragment while the activity is finishing would fail, so the dialog is
                 // skipped in that case.
                 if (!IsFinishing)
                 {
-                    builder1.Show(ft, "dialog");
+                    newFragment.Show(ft, "dialog");
                 }
             }
             else

@@ -142,19 +142,19 @@ namespace Tides.Droid
                     // Any earlier fragment tagged "dialog" is removed first so two dialogs never
                     // stack. The new fragment is built with null and shows the static builder
                     // configured above.
-                    FragmentTransaction offlineRequestTransaction = this.FragmentManager.BeginTransaction();
-                    Android.App.Fragment prevOfflineRequest = this.FragmentManager.FindFragmentByTag("dialog");
+                    FragmentTransaction ft = this.FragmentManager.BeginTransaction();
+                    Android.App.Fragment prev = this.FragmentManager.FindFragmentByTag("dialog");
 
-                    if (prevOfflineRequest != null)
+                    if (prev != null)
                     {
-                        offlineRequestTransaction.Remove(prevOfflineRequest);
+                        ft.Remove(prev);
                     }
-                    offlineRequestTransaction.AddToBackStack(null);
+                    ft.AddToBackStack(null);
                     var dialogFragment = TidesAlertDialogFragment.NewInstance(null);
                     // Showing a fragment while the activity is finishing is skipped.
                     if (!this.IsFinishing)
                     {
-                        dialogFragment.Show(offlineRequestTransaction, "dialog");
+                        dialogFragment.Show(ft, "dialog");
                     }
                     
                 }
@@ -196,18 +196,18 @@ namespace Tides.Droid
                         }
                     });
 
-                    FragmentTransaction offlineRequestTransaction = this.FragmentManager.BeginTransaction();
-                    Android.App.Fragment prevOfflineRequest = this.FragmentManager.FindFragmentByTag("dialog");
+                    FragmentTransaction ft = this.FragmentManager.BeginTransaction();
+                    Android.App.Fragment prev = this.FragmentManager.FindFragmentByTag("dialog");
 
-                    if (prevOfflineRequest != null)
+                    if (prev != null)
                     {
-                        offlineRequestTransaction.Remove(prevOfflineRequest);
+                        ft.Remove(prev);
                     }
-                    offlineRequestTransaction.AddToBackStack(null);
+                    ft.AddToBackStack(null);
                     var dialogFragment = TidesAlertDialogFragment.NewInstance(null);
                     if (!this.IsFinishing)
                     {
-                        dialogFragment.Show(offlineRequestTransaction, "dialog");
+                        dialogFragment.Show(ft, "dialog");
                     }
                     
                 }
@@ -241,8 +241,8 @@ namespace Tides.Droid
         private void EnableDisableButtons()
         {
             // An alpha of 100 out of 255 (about 39% opacity) greys out the icons when the notepad
-            // is empty. The name does not match this value.
-            int TWENTYPERCENT = 100;
+            // is empty.
+            int disabledIconAlpha = 100;
             if (Core.Ports.Notepad.notepad.Any())
             {
                 toolbarBottom.Menu.FindItem(Resource.Id.navigation_delete).SetEnabled(true);
@@ -253,9 +253,9 @@ namespace Tides.Droid
             else
             {
                 toolbarBottom.Menu.FindItem(Resource.Id.navigation_delete).SetEnabled(false);
-                toolbarBottom.Menu.FindItem(Resource.Id.navigation_delete).Icon.Alpha = TWENTYPERCENT;
+                toolbarBottom.Menu.FindItem(Resource.Id.navigation_delete).Icon.Alpha = disabledIconAlpha;
                 toolbarBottom.Menu.FindItem(Resource.Id.navigation_email).SetEnabled(false);
-                toolbarBottom.Menu.FindItem(Resource.Id.navigation_email).Icon.Alpha = TWENTYPERCENT;
+                toolbarBottom.Menu.FindItem(Resource.Id.navigation_email).Icon.Alpha = disabledIconAlpha;
             }
         }
 

@@ -64,7 +64,7 @@ namespace Tides.Droid
 
 			// User ports get a reference port line and green text; the cast to UserPort relies on
 			// an item with a matching SID being that type.
-			if (Core.Ports.Ports.GetInstance().GetUserPorts().Exists((port1) => port1.GetSID() == item.GetSID()))
+			if (Core.Ports.Ports.GetInstance().GetUserPorts().Exists((port) => port.GetSID() == item.GetSID()))
 			{
 				var userPort = (UserPort)item;
 				view.FindViewById<TextView>(Resource.Id.referenceTextView).Text = userPort.ReferencePort.Name;

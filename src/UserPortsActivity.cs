@@ -28,10 +28,10 @@ namespace Tides.Droid
         DraggingListView userPortList;
 
         /// <summary>
-        /// This request code only tags starting EditUserPortActivity; the result is never read,
+        /// This request code tags starting EditUserPortActivity; the result is never read,
         /// because OnResume rebuilds the list.
         /// </summary>
-        const int DELETE_SELECTED_PORT = 0;
+        const int EDIT_USER_PORT_ACTIVITY_RESULT_CODE = 0;
         bool deleteMode;
         bool draggable;
 
@@ -99,7 +99,7 @@ namespace Tides.Droid
             if (e.Item.ItemId == Resource.Id.action_add_user_port)
             {
                 Intent intent = new Intent(this, typeof(EditUserPortActivity));
-                StartActivityForResult(intent, DELETE_SELECTED_PORT);
+                StartActivityForResult(intent, EDIT_USER_PORT_ACTIVITY_RESULT_CODE);
             }
         }
 
@@ -123,7 +123,7 @@ namespace Tides.Droid
             UserPort item = Ports.GetInstance().UserPorts[e.Position];
             Intent intent = new Intent(this, typeof(EditUserPortActivity));
             intent.PutExtra("user_port_id", item.GetSID());
-            StartActivityForResult(intent, DELETE_SELECTED_PORT);
+            StartActivityForResult(intent, EDIT_USER_PORT_ACTIVITY_RESULT_CODE);
         }
 
         /// <summary>

@@ -98,8 +98,8 @@ namespace Tides.Droid.Adapters
                     {
                         // Outside full-screen mode the subheading is trimmed to its first two lines;
                         // for example, "a\nb\nc" and "a\nb" both show "a\nb".
-                        string[] temp = item.subheading.Split(new string[] { "\n" }, System.StringSplitOptions.None);
-                        view.FindViewById<TextView>(Resource.Id.bottom_text_view).Text = temp.Length > 1 ? temp[0] + "\n" + temp[1] : temp[0];
+                        string[] lines = item.subheading.Split(new string[] { "\n" }, System.StringSplitOptions.None);
+                        view.FindViewById<TextView>(Resource.Id.bottom_text_view).Text = lines.Length > 1 ? lines[0] + "\n" + lines[1] : lines[0];
                     }
                 }
 
