@@ -147,7 +147,7 @@ namespace Tides.Droid
         // Progress 
         void displayProgress(object sender, WriteObjectProgressArgs args)
         {
-            percentDone = (int)Math.Floor((double)args.PercentDone / (double)noObjectsToDownload);
+            percentDone = (int)Math.Floor((double)args.PercentDone / noObjectsToDownload);
 
             atlasListAdapter.downloadingItemsProgress[index] = percentDone + runningPercentage;
 

@@ -38,7 +38,6 @@ namespace Tides.Droid
             CrossCurrentActivity.Current.Init(this, savedInstanceState);
             SetContentView(Resource.Layout.information_page_layout);
 
-            Toolbar toolbar = FindViewById<Toolbar>(Resource.Id.toolbar);
             FindViewById<TextView>(Resource.Id.toolbar_title).Text = AppResources.about;
 
             FindViewById(Resource.Id.toolbarEditButton).Visibility = ViewStates.Gone;

@@ -42,28 +42,15 @@ namespace Tides.Droid
 		{
 			if (input != null)
 			{
-				IMenuItem tidesMenu = input.FindItem(Resource.Id.menu_tides);
-				string tidesTitle = AppResources.tides;
-				tidesMenu.SetTitle(tidesTitle);
-
-				IMenuItem currentsMenu = input.FindItem(Resource.Id.menu_currents);
-				string currentsTitle = AppResources.currents;
-				currentsMenu.SetTitle(currentsTitle);
-
-				IMenuItem toolsMenu = input.FindItem(Resource.Id.menu_tools);
-				string toolsTitle = AppResources.tools;
-				toolsMenu.SetTitle(toolsTitle);
-
-				IMenuItem about = input.FindItem(Resource.Id.menu_about);
-				string aboutTitle = AppResources.about;
-				about.SetTitle(aboutTitle);
+				input.FindItem(Resource.Id.menu_tides).SetTitle(AppResources.tides);
+				input.FindItem(Resource.Id.menu_currents).SetTitle(AppResources.currents);
+				input.FindItem(Resource.Id.menu_tools).SetTitle(AppResources.tools);
+				input.FindItem(Resource.Id.menu_about).SetTitle(AppResources.about);
 			}
 		}
 
 		void SetUpToolbars()
 		{
-			var toolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar_actionbar);
-
 			FindViewById<TextView>(Resource.Id.titletext).Text = AppResources.about;
 
 			FindViewById(Resource.Id.titleTextContainer).Visibility = ViewStates.Gone;
@@ -116,7 +103,6 @@ namespace Tides.Droid
 
 		void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			string aSelectedItem = "abc";
 			var itemCell = aboutTabListItems[e.Position];
 			switch (itemCell.action)
 			{

@@ -184,8 +184,6 @@ namespace Tides.Droid
 
 		private void OnDraw(SKCanvas canvas, SKRect bounds)
         {
-			DisplayMetrics displayMetrics = Resources.DisplayMetrics;
-
 			// The matrix carries the pan and zoom. The bitmap is drawn at the origin in image
 			// pixels. Clear fills the whole surface regardless of the matrix.
 			canvas.SetMatrix(tideAtlas.getMatrix());
@@ -199,9 +197,7 @@ namespace Tides.Droid
                 paint.Color = SKColors.Red;
 				paint.Style = SKPaintStyle.Fill;
 
-				var x = 0f;
-				var y = 0f;
-				var bitmapBounds = new SKRect(x, y, currentAtlasImage.Width, currentAtlasImage.Height);
+				var bitmapBounds = new SKRect(0, 0, currentAtlasImage.Width, currentAtlasImage.Height);
 				canvas.DrawBitmap(currentAtlasImage, bitmapBounds, paint);
 			}
 		}
@@ -525,7 +521,7 @@ namespace Tides.Droid
 			int oldHeight = 0;
 			AssetManager assets = this.Assets;
 
-			if (currentAtlasImage is object && currentAtlasImage is object)
+			if (currentAtlasImage is object)
 			{
 				oldWidth = currentAtlasImage.Width;
 				oldHeight = currentAtlasImage.Height;
@@ -598,8 +594,7 @@ namespace Tides.Droid
             // Builds Personal/atlas_highRes/{name}/{name}{suffix}.png. The suffix is "-HW" for
             // offset 0, "+3" for 3 and "-4" for -4, because a negative int already carries its
             // minus sign.
-            string path = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "atlas_highRes/") + $"{this.atlasFilename}/{atlasFilename}{(offSetHours == 0 ? "-HW" : (offSetHours > 0 ? "+" + offSetHours.ToString() : offSetHours.ToString()))}.png";
-            return path;
+            return System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "atlas_highRes/") + $"{this.atlasFilename}/{atlasFilename}{(offSetHours == 0 ? "-HW" : (offSetHours > 0 ? "+" + offSetHours.ToString() : offSetHours.ToString()))}.png";
         }
 		void DateSelector()
 		{

@@ -134,7 +134,6 @@ namespace Tides.Droid
 
         void SetUpToolbars()
         {
-            AndroidX.AppCompat.Widget.Toolbar topToolbar = FindViewById<AndroidX.AppCompat.Widget.Toolbar>(Resource.Id.toolbar_top);
             FindViewById<TextView>(Resource.Id.titleTextView).Text = AppResources.tideAtlas;
             ActivityUtils.ActivateBackButton(this);
 

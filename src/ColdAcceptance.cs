@@ -85,25 +85,15 @@ namespace Tides.Droid
 					acknowledgement.TextSize = 10;
 				}
 
-				string titleText = AppResources.coldtitle;
-				string menuText = AppResources.coldmenu;
-				string menuList = AppResources.coldmenu1 + "\n" + AppResources.coldmenu2 + "\n" + AppResources.coldmenu3 + "\n" + AppResources.coldmenu4 + "\n" + AppResources.coldmenu5 + "\n" + AppResources.coldmenu6 + "\n" + AppResources.coldmenu7 + "\n" + AppResources.coldmenu8 + "\n" + AppResources.coldmenu9 + "\n" + AppResources.coldmenu10;
-				string warningText = AppResources.coldwarning;
-				string disText = AppResources.colddisclaimer;
-				string ackText = AppResources.coldacknowledgement;
-				string copyText = AppResources.coldcopyright;
-				string webText = AppResources.coldwebaddress;
-				string androidT = AppResources.coldandroid;
-
-				title.Text = titleText;
-				menu.Text = menuText;
-				menulist.Text = menuList;
-				warning.Text = warningText;
-				disclaimer.Text = disText;
-				acknowledgement.Text = ackText;
-				copyright.Text = copyText;
-				webaddress.Text = webText;
-				androidText.Text = androidT;
+				title.Text = AppResources.coldtitle;
+				menu.Text = AppResources.coldmenu;
+				menulist.Text = AppResources.coldmenu1 + "\n" + AppResources.coldmenu2 + "\n" + AppResources.coldmenu3 + "\n" + AppResources.coldmenu4 + "\n" + AppResources.coldmenu5 + "\n" + AppResources.coldmenu6 + "\n" + AppResources.coldmenu7 + "\n" + AppResources.coldmenu8 + "\n" + AppResources.coldmenu9 + "\n" + AppResources.coldmenu10;
+				warning.Text = AppResources.coldwarning;
+				disclaimer.Text = AppResources.colddisclaimer;
+				acknowledgement.Text = AppResources.coldacknowledgement;
+				copyright.Text = AppResources.coldcopyright;
+				webaddress.Text = AppResources.coldwebaddress;
+				androidText.Text = AppResources.coldandroid;
 		}
 	}
 }

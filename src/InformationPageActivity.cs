@@ -115,8 +115,7 @@ namespace Tides.Droid
 					imageView.Visibility = ViewStates.Gone;
 					// Shows the stored status text from AppResources.lastDownloadSuccessful in
 					// place of a glossary entry.
-					var result = AppResources.lastDownloadSuccessful;
-					subheading.Text = result;
+					subheading.Text = AppResources.lastDownloadSuccessful;
 					FindViewById<TextView>(Resource.Id.titleText).Text = AppResources.aboutPageIssuesDownloadHeading;
 					
 					return true;

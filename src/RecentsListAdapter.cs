@@ -55,11 +55,9 @@ namespace Tides.Droid
 		{
             
 			var item = items[position];
-			View view = convertView;
-
 			// A new row is inflated on every call, so a click handler added below never stacks on
 			// a reused view.
-			view = context.LayoutInflater.Inflate(Resource.Layout.RecentsListCell, null);
+			View view = context.LayoutInflater.Inflate(Resource.Layout.RecentsListCell, null);
 			view.FindViewById<TextView>(Resource.Id.portTextView).Text = item.Name;
 
 			// User ports get a reference port line and green text; the cast to UserPort relies on

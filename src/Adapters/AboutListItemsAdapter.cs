@@ -22,8 +22,7 @@ namespace Tides.Droid.Adapters
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             ListCell item = items[position];
-            View view = convertView;
-            view = context.LayoutInflater.Inflate(Resource.Layout.about_list_cell, null);
+            View view = context.LayoutInflater.Inflate(Resource.Layout.about_list_cell, null);
             view.FindViewById<ImageView>(Resource.Id.image).SetImageResource(item.image);
             view.FindViewById<TextView>(Resource.Id.top_text_view).Text = item.heading;
             view.FindViewById<TextView>(Resource.Id.bottom_text_view).Text = item.subheading;

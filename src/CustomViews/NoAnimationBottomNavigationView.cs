@@ -61,8 +61,6 @@ namespace Tides.Droid.CustomViews
             }
             if (itemIndex != -1)
             {
-                ColorStateList colorStateList = Resources.GetColorStateList(Resource.Color.menu_item_tint_dark_red);
-
                 SelectedItemId = buttonId;
             }
         }

@@ -194,8 +194,6 @@ namespace Android.Content.Res
 {
     public class Configuration : Java.Lang.Object { }
 
-    public class ColorStateList : Java.Lang.Object { }
-
     public class Resources : Java.Lang.Object
     {
         public class NotFoundException : Exception { public NotFoundException(string message) : base(message) { } }
@@ -206,7 +204,6 @@ namespace Android.Content.Res
             DeviceHost.Current.ValueOf(kind, id) ?? throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
 
         public bool GetBoolean(int id) => bool.Parse(Value("bool", id));
-        public ColorStateList GetColorStateList(int id) { Value("color", id); return new ColorStateList(); }
     }
 
     public class AssetManager : Java.Lang.Object
