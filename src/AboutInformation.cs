@@ -84,8 +84,7 @@ namespace Tides.Droid
             else if (item.action == "downloadIssues")
             {
                 Intent intent = new Intent(this, typeof(InformationPageActivity));
-                // Page 6 is the page number InformationPageActivity reads from the "page" extra.
-                intent.PutExtra("page", 6);
+                intent.PutExtra("page", (int)InformationPageActivity.informationPage.DOWNLOAD_ISSUES);
                 StartActivity(intent);
             }
         }

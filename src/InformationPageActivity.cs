@@ -15,8 +15,7 @@ namespace Tides.Droid
 	public class InformationPageActivity : AppCompatActivity
 	{
 		/// <summary>
-		/// Sent as ints in the "page" extra by QuickGuide, so member order must stay in step with
-		/// those callers.
+		/// Sent as ints in the "page" extra by QuickGuide and AboutInformation.
 		/// </summary>
 		public enum informationPage
 		{

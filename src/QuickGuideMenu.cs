@@ -48,8 +48,8 @@ namespace Tides.Droid
         }
 
         /// <summary>
-        /// Each guide action maps to a fixed "guide" index from 0 to 7, which QuickGuide reads. The
-        /// order must match what QuickGuide expects.
+        /// Each guide action maps to its QuickGuide.quickGuides value, which QuickGuide reads from
+        /// the "guide" extra.
         /// </summary>
         void OnListItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
@@ -58,49 +58,49 @@ namespace Tides.Droid
             if (item.action == "faqQuickGuide")
             {
                 Intent intent = new Intent(this, typeof(QuickGuide));
-                intent.PutExtra("guide", 0);
+                intent.PutExtra("guide", (int)QuickGuide.quickGuides.FAQ);
                 StartActivity(intent);
             }
             else if (item.action == "glossaryQuickGuide")
             {
                 Intent intent = new Intent(this, typeof(QuickGuide));
-                intent.PutExtra("guide", 1);
+                intent.PutExtra("guide", (int)QuickGuide.quickGuides.GLOSSARY);
                 StartActivity(intent);
             }
             else if (item.action == "favouritesQuickGuide")
             {
                 Intent intent = new Intent(this, typeof(QuickGuide));
-                intent.PutExtra("guide", 2);
+                intent.PutExtra("guide", (int)QuickGuide.quickGuides.FAVOURITES);
                 StartActivity(intent);
             }
             else if (item.action == "tidesPanelQuickGuide")
             {
                 Intent intent = new Intent(this, typeof(QuickGuide));
-                intent.PutExtra("guide", 3);
+                intent.PutExtra("guide", (int)QuickGuide.quickGuides.TIDES_PANEL);
                 StartActivity(intent);
             }
             else if (item.action == "mapSearchQuickGuide")
             {
                 Intent intent = new Intent(this, typeof(QuickGuide));
-                intent.PutExtra("guide", 4);
+                intent.PutExtra("guide", (int)QuickGuide.quickGuides.GLOBE_SEARCH);
                 StartActivity(intent);
             }
             else if (item.action == "alphabetSearchQuickGuide")
             {
                 Intent intent = new Intent(this, typeof(QuickGuide));
-                intent.PutExtra("guide", 5);
+                intent.PutExtra("guide", (int)QuickGuide.quickGuides.ALPHABETICAL_SEARCH);
                 StartActivity(intent);
             }
             else if (item.action == "notepadQuickGuide")
             {
                 Intent intent = new Intent(this, typeof(QuickGuide));
-                intent.PutExtra("guide", 6);
+                intent.PutExtra("guide", (int)QuickGuide.quickGuides.NOTEPAD);
                 StartActivity(intent);
             }
             else if (item.action == "preferencesQuickGuide")
             {
                 Intent intent = new Intent(this, typeof(QuickGuide));
-                intent.PutExtra("guide", 7);
+                intent.PutExtra("guide", (int)QuickGuide.quickGuides.PREFERENCES);
                 StartActivity(intent);
             }
         }
