@@ -18,7 +18,7 @@ using Xunit.Abstractions;
 namespace Tides.Tests
 {
     /// <summary>
-    /// Jobs 8 and 9 behind the licence gates, against moto_server seeded by stubs/S3/seed.py.
+    /// The tide atlas and its downloads behind the licence gates, against moto_server seeded by stubs/S3/seed.py.
     /// </summary>
     public class AtlasDownloadTests : DeviceTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tides.Tests
 {
     /// <summary>
-    /// A job test: a new device on its own data folder, driven with the start's commands. Dispose fails the
+    /// A screen test: a new device on its own data folder, driven with the start's commands. Dispose fails the
     /// test when the app threw anything it did not catch.
     /// </summary>
     public abstract class DeviceTest : IDisposable

@@ -9,10 +9,10 @@ using Xunit;
 namespace Tides.Tests
 {
     /// <summary>
-    /// Job 8 without downloads: the sample chart, pan and pinch, Now, and the licence gates of the hours, the
+    /// The tide atlas without downloads: the sample chart, pan and pinch, Now, and the licence gates of the hours, the
     /// calendar and the downloads; behind the year gate, the date picker.
     /// </summary>
-    public class JobsAtlasTests : DeviceTest
+    public class AtlasScreenTests : DeviceTest
     {
         /// <summary>The atlas's last viewed time, as the app keeps it ("Position" preferences).</summary>
         static long AtlasTime => Application.Context.GetSharedPreferences("Position", FileCreationMode.Private).GetLong("AtlasTime", 0);

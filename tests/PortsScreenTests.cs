@@ -16,11 +16,11 @@ using Id = Tides.Droid.Resource.Id;
 namespace Tides.Tests
 {
     /// <summary>
-    /// Jobs 10, 11, 12, 14, 15 and 16: notepad, user ports and their editor, the Tides and Currents tabs and the
+    /// The notepad, user ports and their editor, the Tides and Currents tabs and the
     /// map; with the subheading trimming and the first free "Port N" seen through them. What a test starts
     /// with (user ports, favourites, recents, entries) is made through the core before the device boots.
     /// </summary>
-    public class JobsPortsTests : DeviceTest
+    public class PortsScreenTests : DeviceTest
     {
         static UserPort NewPort(string name, string referenceSid) =>
             Ports.GetInstance().CreateNewUserPort(name, new Coordinate(-1.2f, 50.7f), 0, Ports.GetInstance().GetPortByID(referenceSid));

@@ -13,9 +13,9 @@ using static Tides.Core.User.UIStructures;
 namespace Tides.Tests
 {
     /// <summary>
-    /// Jobs 1-6 of shared/JOBS.md: the first start, the tabs and the About tab's screens, tapped through the device.
+    /// The first start, the tabs and the About tab's screens, tapped through the device.
     /// </summary>
-    public class JobsAboutTests : DeviceTest
+    public class AboutScreenTests : DeviceTest
     {
         /// <summary>Each cell's heading on its own row, in order, and no row more.</summary>
         internal static void AssertRows(string screen, List<ListCell> cells)

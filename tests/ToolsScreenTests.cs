@@ -10,10 +10,10 @@ using Xunit;
 namespace Tides.Tests
 {
     /// <summary>
-    /// Jobs 7, 13 and 17 of shared/JOBS.md: the Tools tab, App extensions and Preferences, tapped through the device;
+    /// The Tools tab, App extensions and Preferences, tapped through the device;
     /// and the price rule App extensions rests on.
     /// </summary>
-    public class JobsToolsTests : DeviceTest
+    public class ToolsScreenTests : DeviceTest
     {
         static int Row(string productId) => AppLicences.ExtensionsList.FindIndex(r => r.action == productId);
 
@@ -51,7 +51,7 @@ namespace Tides.Tests
             Assert.Contains("top: AppExtentionsDetailsActivity\n", Run("row sliderListView " + Row("licenceDetails")));
             string details = Device.Screen();
             Assert.Contains($"infoSingle_title TextView \"{AppResources.details}\"", details);
-            JobsAboutTests.AssertRows(details, UIStructures.appExtensionsDetailsListItems);
+            AboutScreenTests.AssertRows(details, UIStructures.appExtensionsDetailsListItems);
         }
 
         [Fact]
