@@ -38,7 +38,10 @@ namespace Tides.Droid
 			SetUpList();
 		}
 
-		void PopulateTitles(IMenu input)
+		/// <summary>
+		/// Titles the four tabs of bottom_navigation_menu; every tab activity uses it.
+		/// </summary>
+		internal static void PopulateTitles(IMenu input)
 		{
 			if (input != null)
 			{

@@ -48,17 +48,6 @@ namespace Tides.Droid
             SetUpLists();
         }
 
-        void PopulateTitles(IMenu input)
-        {
-            if (input != null)
-            {
-                input.FindItem(Resource.Id.menu_tides).SetTitle(AppResources.tides);
-                input.FindItem(Resource.Id.menu_currents).SetTitle(AppResources.currents);
-                input.FindItem(Resource.Id.menu_tools).SetTitle(AppResources.tools);
-                input.FindItem(Resource.Id.menu_about).SetTitle(AppResources.about);
-            }
-        }
-
         void SetUpToolbars()
         {
             FindViewById<TextView>(Resource.Id.titletext).Text = AppResources.tides;
@@ -85,7 +74,7 @@ namespace Tides.Droid
 
             var bottomNavigation = FindViewById<NoAnimationBottomNavigationView>(Resource.Id.bottomNavigation);
             bottomNavigation.Init(Resource.Menu.bottom_navigation_menu, Resource.Id.menu_tides, true);
-            PopulateTitles(bottomNavigation.getMenu());
+            AboutTabActivity.PopulateTitles(bottomNavigation.getMenu());
 
             bottomNavigation.ItemSelected += OnBottomNavigationItemSelected;
         }

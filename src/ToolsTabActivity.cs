@@ -31,24 +31,13 @@ namespace Tides.Droid
             SetUpList();
         }
 
-        void PopulateTitles(IMenu input)
-        {
-            if (input != null)
-            {
-                input.FindItem(Resource.Id.menu_tides).SetTitle(AppResources.tides);
-                input.FindItem(Resource.Id.menu_currents).SetTitle(AppResources.currents);
-                input.FindItem(Resource.Id.menu_tools).SetTitle(AppResources.tools);
-                input.FindItem(Resource.Id.menu_about).SetTitle(AppResources.about);
-            }
-        }
-
         void SetUpToolbars()
         {
             FindViewById<TextView>(Resource.Id.titletext).Text = AppResources.tools;
 
             var bottomNavigation = FindViewById<NoAnimationBottomNavigationView>(Resource.Id.bottomNavigation);
             bottomNavigation.Init(Resource.Menu.bottom_navigation_menu, Resource.Id.menu_tools, true);
-            PopulateTitles(bottomNavigation.getMenu());
+            AboutTabActivity.PopulateTitles(bottomNavigation.getMenu());
 
             bottomNavigation.ItemSelected += OnBottomNavigationItemSelected;
         }
